@@ -1,0 +1,180 @@
+namespace ns_Table
+{
+    using System;
+    using System.Data;
+    using System.Reflection;
+
+    public abstract class TableObject<_Database, T, F> : ITableObject where T: ITable<_Database> where F: _FIELDS, new()
+    {
+        public T m_table;
+        protected int m_nError;
+        private bool m_bForceValidation;
+        public F Fields;
+
+        public TableObject(T table)
+        {
+            this.Fields = Activator.CreateInstance<F>();
+            this.m_table = table;
+        }
+
+        public override bool is_validation_error()
+        {
+            return (this.m_nError == 1);
+        }
+
+        public override string validation_field()
+        {
+            return this.Fields.field_name();
+        }
+
+        public override FieldEdit[] Edit()
+        {
+            return this.Fields.Edit<F>();
+        }
+
+        public override void set_fields(DataRow row)
+        {
+            this.Fields.set<F>(row);
+        }
+
+        public override string error_text()
+        {
+            switch (this.m_nError)
+            {
+                case 1:
+                    return this.Fields.error_text();
+
+                case 2:
+                    return "Eroare UPDATE";
+
+                case 3:
+                    return "Eroare Valoare UNICA";
+            }
+            return ("eroare " + this.m_nError);
+        }
+
+        public virtual void upgrade()
+        {
+        }
+
+        public bool ForceValidation
+        {
+            set
+            {
+                this.m_bForceValidation = value;
+            }
+        }
+
+        public override bool add(out int nID)
+        {
+            this.m_nError = 0;
+            nID = 0;
+            if (!this.Fields.validate<F>(this.m_bForceValidation))
+            {
+                this.m_nError = 1;
+                return false;
+            }
+            this.m_table.parameters_clear();
+            if (this.can_save(0))
+            {
+                this.m_table.parameters_clear();
+                this.m_table.parameters(this.Fields, false);
+                int num = this.m_table.insert();
+                if (num > 0)
+                {
+                    nID = num;
+                    return true;
+                }
+                this.m_nError = 3;
+            }
+            return false;
+        }
+
+        public override bool modify(int nID)
+        {
+            this.m_nError = 0;
+            if (!this.Fields.validate<F>(false))
+            {
+                this.m_nError = 1;
+                return false;
+            }
+            this.m_table.parameters_clear();
+            if (this.can_save(nID))
+            {
+                this.m_table.parameters_clear();
+                this.m_table.parameters(this.Fields, false);
+                int num = this.m_table.update(nID);
+                if (num > 0)
+                {
+                    return true;
+                }
+                this.m_nError = (num < 0) ? 3 : 2;
+            }
+            return false;
+        }
+
+        public override bool remove(int nID)
+        {
+            this.m_nError = 0;
+            return (this.can_remove(nID) && (this.m_table.delete(nID) > 0));
+        }
+
+        public override bool get(int nID)
+        {
+            if (this.m_table.get(nID))
+            {
+                FieldInfo[] fields = this.Fields.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance);
+                DataRow obj2 = this.m_table.tableResponse.Rows[0];
+                foreach (FieldInfo info in fields)
+                {
+                    if (this.m_table.tableResponse.Columns.Contains(info.Name))
+                    {
+                        DataColumn column = this.m_table.tableResponse.Columns[info.Name];
+                        info.SetValue(this.Fields, ((obj2[column] == null) || (obj2[column] is DBNull)) ? _FIELDS.default_value(info.FieldType) : obj2[column]);
+                    }
+                }
+                return true;
+            }
+            return false;
+        }
+
+        public override DataTable view()
+        {
+            this.m_table.select(null);
+            return this.m_table.tableResponse;
+        }
+
+        protected virtual bool can_save(int nID = 0)
+        {
+            return true;
+        }
+
+        protected virtual bool can_remove(int nID)
+        {
+            return true;
+        }
+
+        protected bool exist(int nID = 0)
+        {
+            if (nID != 0)
+            {
+                this.m_table.parameter("ID", nID);
+            }
+            return this.m_table.exist(true);
+        }
+
+        public override string table_name()
+        {
+            return this.m_table.tablename;
+        }
+
+        protected enum ERROR
+        {
+            OK,
+            VALIDATION,
+            UPDATE,
+            FIELD_UNIQUE,
+            CUSTOM
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System.Xml.Serialization;
+
+namespace ns_ServerInterface
+{
+    public static class INTERFACE_REQUEST
+    {
+        public const string METHOD = "METHOD";
+    }
+}

@@ -1,0 +1,7 @@
+namespace ns_ServerInterface {
+    public interface Interface
+    {
+        void test();
+        bool backup();
+    }
+}

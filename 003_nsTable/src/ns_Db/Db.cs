@@ -13,7 +13,7 @@ namespace ns_Db
 	{
 		private readonly string m_strConnection = null;
 
-		public enum TYPE { MDB = 0, ACCDB, MYSQL, SQLSERVER, EXCEL, ORACLE };
+		public enum TYPE { MDB = 0, ACCDB, MYSQL, SQLSERVER, EXCEL, ORACLE, SQLITE };
 
 		//------------
 		// Database
@@ -43,6 +43,10 @@ namespace ns_Db
 					break;
 
 				case TYPE.MYSQL :
+					break;
+
+				case TYPE.SQLITE :
+					m_strConnection = "Data Source=" + strLocation + strName + ";";
 					break;
 			}
 		}

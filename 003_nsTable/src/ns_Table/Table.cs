@@ -420,7 +420,7 @@ namespace ns_Table
 				
 			DataTable datatable = dataset.Tables[0];
 			
-			parameters( datatable, false );
+			parametersTable( datatable );
 		}
 
 		//-------------

@@ -3,29 +3,6 @@ using System.Collections;
 using System.Data;
 using System.Data.OleDb;
 
-namespace ns_Table
-{
-    public abstract class ITableObject
-    {
-        public abstract string table_name();
-
-        public abstract bool add(out int nID);
-        public abstract bool modify(int nID);
-        public abstract bool remove(int nID);
-        public abstract bool get(int nID);
-
-        public abstract DataTable view();
-
-        public abstract string error_text();
-        public abstract bool is_validation_error();
-        public abstract string validation_field();
-
-        public abstract FieldEdit[] Edit();
-
-        public abstract void set_fields(DataRow row);
-    }
-}
-
 namespace ns_Db
 {
     using ns_Table;

@@ -49,7 +49,7 @@ namespace ns_XmlClient
             if (strFolder != null) parameters["FOLDER"] = strFolder;
             IServiceResponse response = send(null,parameters);
             if( m_extraTypes != null) response.m_xml.m_extraTypes = m_extraTypes;
-            return response.m_xml.@object;
+            return response.m_xml.get_object<T>();
         }
     }
 

@@ -35,6 +35,13 @@ namespace Microsoft.Office.Interop.Excel
 		object Add([System.Runtime.InteropServices.InAttribute(), System.Runtime.InteropServices.OptionalAttribute()][System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Struct)] object Before, [System.Runtime.InteropServices.InAttribute(), System.Runtime.InteropServices.OptionalAttribute()][System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Struct)] object After, [System.Runtime.InteropServices.InAttribute(), System.Runtime.InteropServices.OptionalAttribute()][System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Struct)] object Count, [System.Runtime.InteropServices.InAttribute(), System.Runtime.InteropServices.OptionalAttribute()][System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Struct)] object Type);
 	}
 
+	[System.Runtime.InteropServices.GuidAttribute("000208DA-0000-0000-C000-000000000046")]
+	[System.Runtime.InteropServices.TypeIdentifierAttribute()]
+	[System.Runtime.InteropServices.ComImport()]
+	public interface Workbook
+	{
+	}
+
 	[System.Runtime.InteropServices.GuidAttribute("000208DB-0000-0000-C000-000000000046")]
 	[System.Runtime.InteropServices.TypeIdentifierAttribute()]
 	[System.Reflection.DefaultMemberAttribute("_Default")]

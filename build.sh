@@ -4,7 +4,7 @@
 set -u
 cd "$(dirname "$0")"
 
-packages="mono-complete libsqlite3-0"
+packages="mono-complete libsqlite3-0 xvfb socat unixodbc unixodbc-dev libsqliteodbc python3-aiosmtpd"
 missing=""
 for package in $packages; do
   dpkg -s "$package" >/dev/null 2>&1 || missing="$missing $package"
@@ -15,6 +15,20 @@ if [ -n "$missing" ]; then
   else
     echo "missing Debian packages:$missing (run as root to install them)"; exit 1
   fi
+fi
+
+# the C stand-ins (stubs/*/Makefile)
+for makefile in stubs/*/Makefile; do
+  [ -f "$makefile" ] && { make -s -C "$(dirname "$makefile")" || exit 1; }
+done
+
+# the WinForms tests and programs need a display
+if [ -z "${DISPLAY:-}" ]; then
+  Xvfb :77 -screen 0 1280x1024x24 >/dev/null 2>&1 &
+  xvfb=$!
+  trap 'kill $xvfb 2>/dev/null' EXIT
+  export DISPLAY=:77
+  sleep 1
 fi
 
 export MONO_IOMAP=all

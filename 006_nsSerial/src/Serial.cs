@@ -673,7 +673,7 @@ namespace ns_Serial
 
 		private bool cmd_ispm()
 		{
-			return cmd_reply('I', null, 0);
+			return cmd_reply('I', null, 31);
 		}
 
 		protected override bool answer(string strAnswer)

@@ -18,7 +18,7 @@ namespace ns_WebDataClient
 			m_xmlClient=new ns_XmlClient.XmlClient();
 			m_xmlClient.PlugIn="WebData";
             //------------------
-            m_dataSet.DataSetName=strClientID;
+            if(strClientID!="") m_dataSet.DataSetName=strClientID;
             m_dataSet.Tables.Add(m_dataTable);
             //------------------
             m_dataTable.Columns.Add("Parameter",typeof(string));

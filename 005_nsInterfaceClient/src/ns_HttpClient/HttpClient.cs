@@ -51,6 +51,8 @@ namespace ns_HttpClient
                         httpWebRequest.Headers["CRITICAL"] = "CRITICAL";
                     }
 
+                    try
+                    {
                     //*** CONTENT ***/
                     if (m_request.m_dataset != null)
                     {
@@ -93,8 +95,6 @@ namespace ns_HttpClient
                     }
                     else httpWebRequest.ContentLength = 0;
 
-                    try
-                    {
                         using (HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse())
                         {
                             foreach (string strKey in httpWebResponse.Headers)
@@ -130,7 +130,7 @@ namespace ns_HttpClient
                     }
                     catch (Exception Ex)
                     {
-                        if (Ex is WebException && (Ex as WebException).Message == "Unable to connect to the remote server")
+                        if (Ex is WebException && (Ex as WebException).Status == WebExceptionStatus.ConnectFailure)
                             throw new HttpClientException(Ex);
                         throw;
                     } 

@@ -75,6 +75,7 @@ namespace nsDBView.nsProgressBar
         private ProgressBar progressBarProgress;
         private Button buttonCancel;
         private Label labelProgress;
+        private BackgroundWorker bw;
 
         public FormProgressBar()
         {
@@ -86,6 +87,13 @@ namespace nsDBView.nsProgressBar
             progressBarProgress.Minimum = 0;
             progressBarProgress.Maximum = 10;
             progressBarProgress.Value = 0;
+            // start the busy loop that moves the bar
+            bw = new BackgroundWorker();
+            bw.WorkerReportsProgress = true;
+            bw.WorkerSupportsCancellation = true;
+            bw.DoWork += new DoWorkEventHandler(bw_DoWork);
+            bw.ProgressChanged += new ProgressChangedEventHandler(bw_ProgressChanged);
+            bw.RunWorkerAsync();
         }
 
         /// <summary>
@@ -132,7 +140,7 @@ namespace nsDBView.nsProgressBar
 
         private void FormProgressBar_FormClosing(object sender, FormClosingEventArgs e)
         {
-
+            bw.CancelAsync();
         }
     }
 }

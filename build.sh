@@ -4,7 +4,7 @@
 set -u
 cd "$(dirname "$0")"
 
-packages="mono-complete libsqlite3-0 xvfb socat unixodbc unixodbc-dev libsqliteodbc python3-aiosmtpd"
+packages="mono-complete libsqlite3-0 xvfb socat unixodbc unixodbc-dev libsqliteodbc python3-aiosmtpd sqlite3"
 missing=""
 for package in $packages; do
   dpkg -s "$package" >/dev/null 2>&1 || missing="$missing $package"

@@ -2,8 +2,8 @@
  * Base UI type editors for property grids. CustomEditor runs an action on the current string
  * inside a modal edit, under a wait cursor, and reports errors through MSG.ERROR. DialogEditor,
  * FormEditor and ControlEditor declare load and update hooks for a common dialog, a form or a
- * drop-down control, each with an overridable factory. FolderEditor fills those hooks for a folder
- * dialog.
+ * drop-down control, each with an overridable factory; their EditValue loads, shows and updates.
+ * FolderEditor fills those hooks for a folder dialog.
  */
 using System;
 using System.ComponentModel;
@@ -61,6 +61,20 @@ namespace ns_Property {
             return UITypeEditorEditStyle.Modal;
         }
 
+        public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value) {
+            using(T dialog = new_dialog()) {
+                Property_Load(dialog, value as string);
+
+                if(dialog.ShowDialog() == DialogResult.OK) {
+                    string strValue;
+                    Property_Update(dialog, out strValue);
+                    return strValue;
+                }
+            }
+
+            return value;
+        }
+
         /// <summary>
         /// Subclasses may override this to configure the new dialog.
         /// </summary>
@@ -77,6 +91,24 @@ namespace ns_Property {
             return UITypeEditorEditStyle.Modal;
         }
 
+        public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value) {
+            IWindowsFormsEditorService iWindowsFormsEditorService = (IWindowsFormsEditorService)provider.GetService(typeof(IWindowsFormsEditorService));
+
+            if(iWindowsFormsEditorService != null) {
+                using(T form = new_form()) {
+                    Property_Load(form, value as string);
+
+                    if(iWindowsFormsEditorService.ShowDialog(form) == DialogResult.OK) {
+                        string strValue;
+                        Property_Update(form, out strValue);
+                        return strValue;
+                    }
+                }
+            }
+
+            return value;
+        }
+
         protected virtual T new_form() {
             return new T();
         }
@@ -90,6 +122,23 @@ namespace ns_Property {
 
         public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context) {
             return UITypeEditorEditStyle.DropDown;
+        }
+
+        public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value) {
+            m_svc = (IWindowsFormsEditorService)provider.GetService(typeof(IWindowsFormsEditorService));
+
+            if(m_svc != null) {
+                using(T control = new_control()) {
+                    Property_Load(control, value as string);
+                    m_svc.DropDownControl(control);
+
+                    string strValue;
+                    Property_Update(control, out strValue);
+                    return strValue;
+                }
+            }
+
+            return value;
         }
 
         /// <summary>

@@ -1,8 +1,9 @@
 /*
  * Support types for property grids. Property flips or reads a property's ReadOnly attribute at run
- * time through its private isReadOnly field. BoolConverter and BoolEditor show booleans as painted
- * check boxes whose text is one of two marker strings, which _PropertyGrid writes back to toggle
- * them. The converter classes parse strings or offer fixed drop-down lists.
+ * time through its private isReadOnly field (under Mono, the IsReadOnly property's backing field).
+ * BoolConverter and BoolEditor show booleans as painted check boxes whose text is one of two marker
+ * strings, which _PropertyGrid writes back to toggle them. The converter classes parse strings or
+ * offer fixed drop-down lists.
  */
 using System;
 using System.Collections.Generic;
@@ -27,7 +28,7 @@ namespace ns_Property {
             // throws.
             PropertyDescriptor descriptor = TypeDescriptor.GetProperties(typeof(T))[strProperty];
             ReadOnlyAttribute attribute = (ReadOnlyAttribute)descriptor.Attributes[typeof(ReadOnlyAttribute)];
-            FieldInfo fieldInfo = attribute.GetType().GetField("isReadOnly", BindingFlags.NonPublic | BindingFlags.Instance);
+            FieldInfo fieldInfo = attribute.GetType().GetField("isReadOnly", BindingFlags.NonPublic | BindingFlags.Instance) ?? attribute.GetType().GetField("<IsReadOnly>k__BackingField", BindingFlags.NonPublic | BindingFlags.Instance);
             // The attribute comes from the type's descriptor, so the change affects every instance
             // of T shown in a grid.
             fieldInfo.SetValue(attribute, bValue);
@@ -35,7 +36,7 @@ namespace ns_Property {
 
         public static bool get_read_only(PropertyDescriptor descriptor) {
             ReadOnlyAttribute attribute = (ReadOnlyAttribute)descriptor.Attributes[typeof(ReadOnlyAttribute)];
-            FieldInfo fieldInfo = attribute.GetType().GetField("isReadOnly", BindingFlags.NonPublic | BindingFlags.Instance);
+            FieldInfo fieldInfo = attribute.GetType().GetField("isReadOnly", BindingFlags.NonPublic | BindingFlags.Instance) ?? attribute.GetType().GetField("<IsReadOnly>k__BackingField", BindingFlags.NonPublic | BindingFlags.Instance);
 
             return (bool)fieldInfo.GetValue(attribute);
         }

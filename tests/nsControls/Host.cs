@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests.nsControls
 {
-    // the WinForms tests run one after the other, each on a form of its own
+    // the WinForms tests (controls and DBView) run one after the other, each on a form of its own
     [CollectionDefinition( "WinForms" )]
     public class WinForms { }
 

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests.nsDBView
 {
-    [Collection( "nsDBView" )]
+    [Collection( "WinForms" )]
     public class AccessODBCTests
     {
         static readonly DateTime dtStart = new DateTime( 2020, 1, 1, 8, 0, 0 );

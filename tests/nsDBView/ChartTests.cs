@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Tests.nsDBView
 {
-    [Collection( "nsDBView" )]
+    [Collection( "WinForms" )]
     public class ChartTests
     {
         // a 600x400 chart (the stand-in's plot: x 60..580, y 15..370) as the window sets it up

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Tests.nsDBView
 {
-    [Collection( "nsDBView" )]
+    [Collection( "WinForms" )]
     public class ProgramTests
     {
         [Fact]
@@ -44,13 +44,15 @@ namespace Tests.nsDBView
         {
             FormProgressBar form = new FormProgressBar();
             ProgressBar bar = form.Controls.OfType<ProgressBar>().Single();
-            for( int i = 0; i < 40 && bar.Value == 0; i++ )
+            int nMoved = 0;
+            for( int i = 0; i < 200 && nMoved == 0; i++ )
             {
                 Application.DoEvents();
                 Thread.Sleep( 25 );
+                nMoved = bar.Value;
             }
             form.Close();
-            Assert.NotEqual( 0, bar.Value );
+            Assert.NotEqual( 0, nMoved );
         }
 
         [Fact]

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests.nsDBView
 {
-    [Collection( "nsDBView" )]
+    [Collection( "WinForms" )]
     public class SettingsTests
     {
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Linq;
 using System.Windows.Forms;
 using System.Windows.Forms.Design;
@@ -41,9 +42,15 @@ namespace Tests.nsControls
         }
     }
 
-    // the property grid's editor service, standing in for the grid in the editor tests
-    class EditorService : IServiceProvider, IWindowsFormsEditorService
+    // the property grid's editor service and row context, standing in for the grid in the editor tests
+    class EditorService : ITypeDescriptorContext, IWindowsFormsEditorService
     {
+        public PropertyDescriptor PropertyDescriptor { get; set; }
+        public object Instance { get; set; }
+        public IContainer Container { get { return null; } }
+        public bool OnComponentChanging() { return true; }
+        public void OnComponentChanged() { }
+
         public Func<Form, DialogResult> m_dialog;
         public Action<Control> m_dropDown;
         public int m_nClosed;

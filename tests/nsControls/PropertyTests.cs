@@ -135,22 +135,24 @@ namespace Tests.nsControls
         }
 
         [Fact]
-        public void DateTimeEdit_converts_to_its_format_and_drops_down_a_picker_that_closes_on_change()
+        public void DateTimeEdit_row_reads_its_date_and_its_picker_opens_on_it_and_gives_back_the_picked_date()
         {
-            TypeConverter converter = TypeDescriptor.GetConverter( typeof( DateTimeEdit ) );
-            Assert.Equal( "2024/03/15", converter.ConvertToString( new DateTime( 2024, 3, 15 ) ) );
+            Setari setari = new Setari { data = new DateTimeEdit { m_DateTime = new DateTime( 2024, 3, 15 ) } };
+            PropertyDescriptor data = TypeDescriptor.GetProperties( setari )["data"];
+            Assert.Equal( "2024/03/15", data.Converter.ConvertToString( setari.data ) );
 
-            UITypeEditor editor = (UITypeEditor)TypeDescriptor.GetEditor( typeof( DateTimeEdit ), typeof( UITypeEditor ) );
+            UITypeEditor editor = (UITypeEditor)data.GetEditor( typeof( UITypeEditor ) );
             Assert.Equal( UITypeEditorEditStyle.DropDown, editor.GetEditStyle( null ) );
-            EditorService service = new EditorService();
+            EditorService service = new EditorService { PropertyDescriptor = data, Instance = setari };
             service.m_dropDown = control =>
             {
                 DateTimePicker picker = (DateTimePicker)control;
                 Assert.Equal( "yyyy/MM/dd", picker.CustomFormat );
-                Assert.True( picker.ShowCheckBox );
-                picker.Value = picker.Value.AddDays( 1 );
+                Assert.Equal( new DateTime( 2024, 3, 15 ), picker.Value.Date );
+                picker.Value = new DateTime( 2024, 4, 2 );
             };
-            editor.EditValue( null, service, new DateTimeEdit() );
+            DateTimeEdit picked = (DateTimeEdit)editor.EditValue( service, service, setari.data );
+            Assert.Equal( new DateTime( 2024, 4, 2 ), picked.m_DateTime.Date );
             Assert.Equal( 1, service.m_nClosed );
         }
     }

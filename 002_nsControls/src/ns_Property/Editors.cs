@@ -128,13 +128,16 @@ namespace ns_Property {
             m_svc = (IWindowsFormsEditorService)provider.GetService(typeof(IWindowsFormsEditorService));
 
             if(m_svc != null) {
+                // The property's converter turns its value into the control's text and back.
+                TypeConverter converter = context != null ? context.PropertyDescriptor.Converter : new StringConverter();
+
                 using(T control = new_control()) {
-                    Property_Load(control, value as string);
+                    Property_Load(control, converter.ConvertToString(context, value));
                     m_svc.DropDownControl(control);
 
                     string strValue;
                     Property_Update(control, out strValue);
-                    return strValue;
+                    return converter.ConvertFromString(context, strValue);
                 }
             }
 

@@ -24,13 +24,13 @@ namespace ns_PropertyCustom {
         public static string strFormatDateTime = "yyyy/MM/dd";
 
         public override object ConvertTo(ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value, Type destinationType) {
-            // Only DateTime values going to string use the custom format; everything else falls to
+            // Only DateTimeEdit values going to string use the custom format; everything else falls to
             // the base converter.
-            if (destinationType == typeof(string) && value is DateTime) {
+            if (destinationType == typeof(string) && value is DateTimeEdit) {
                 if(value == null) {
                     return "";
                 } else {
-                    return ((DateTime)value).ToString(strFormatDateTime);
+                    return ((DateTimeEdit)value).m_DateTime.ToString(strFormatDateTime);
                 }
             }
 
@@ -39,7 +39,7 @@ namespace ns_PropertyCustom {
 
         public override object ConvertFrom(ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value) {
             if (value is string)
-                return new DateTime();
+                return (string)value == "" ? null : new DateTimeEdit { m_DateTime = DateTime.ParseExact((string)value, strFormatDateTime, null) };
 
             return base.ConvertFrom(context, culture, value);
         }
@@ -50,12 +50,14 @@ namespace ns_PropertyCustom {
             datetimePicker.Format = DateTimePickerFormat.Custom;
             datetimePicker.CustomFormat = _DateTimeConverter.strFormatDateTime;
             datetimePicker.ShowCheckBox = true;
+            if(!string.IsNullOrEmpty(strValue))
+                datetimePicker.Value = DateTime.ParseExact(strValue, _DateTimeConverter.strFormatDateTime, null);
             // event_handler closes the drop-down, so any value change ends the edit.
             datetimePicker.ValueChanged += event_handler;
         }
 
         public override void Property_Update(DateTimePicker datetimePicker, out string strValue) {
-            strValue = "x";
+            strValue = datetimePicker.Checked ? datetimePicker.Value.ToString(_DateTimeConverter.strFormatDateTime) : "";
         }
     }
 }

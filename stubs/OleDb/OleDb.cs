@@ -226,6 +226,10 @@ namespace System.Data.OleDb
 			return parameter;
 		}
 
+		public OleDbParameter Add( OleDbParameter value ) { m_list.Add( value ); return value; }
+
+		public void Remove( object value ) { m_list.Remove( (OleDbParameter)value ); }
+
 		public void Clear() { m_list.Clear(); }
 
 		public IEnumerator GetEnumerator() { return m_list.GetEnumerator(); }

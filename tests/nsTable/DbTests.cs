@@ -40,6 +40,26 @@ namespace Tests.nsTable
         }
 
         [Fact]
+        public void the_same_TableWrite_updates_and_DbReader_reads_one_record_after_another()
+        {
+            Database database = TestDb.create();
+            int nAna = insert( database, "Ana", 30 );
+            int nIon = insert( database, "Ion", 40 );
+
+            TableWrite update = new TableWrite( database, "Persoane" );
+            update.parameter( "Nume", "Maria" );
+            update.update( nAna );
+            update.parameter( "Nume", "Dan" );
+            Assert.Equal( 1, update.update( nIon ) );
+            DataSet dataset = new DataSet();
+            DbReader reader = new DbReader( database, dataset );
+            reader.read_record( "Persoane", nAna );
+            Assert.Equal( "Maria", dataset.Tables["Persoane"].Rows[0]["Nume"] );
+            reader.read_record( "Persoane", nIon );
+            Assert.Equal( "Dan", dataset.Tables["Persoane"].Rows[0]["Nume"] );
+        }
+
+        [Fact]
         public void TableLookup_joins_fields_with_AND_or_OR_and_excludes_the_ID()
         {
             Database database = TestDb.create();
@@ -60,6 +80,7 @@ namespace Tests.nsTable
             Assert.True( exist( "Varsta", 30, null, TableLookup.WHERE_OPERATOR.AND ) );
             Assert.False( exist( "Varsta", 30, nAna, TableLookup.WHERE_OPERATOR.AND ) );
             Assert.True( exist( "Varsta", 30, nAna + 100, TableLookup.WHERE_OPERATOR.AND ) );
+            Assert.False( exist( "Varsta", 99, nAna, TableLookup.WHERE_OPERATOR.OR ) );
         }
 
         [Fact]

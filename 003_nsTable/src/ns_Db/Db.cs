@@ -62,8 +62,8 @@ namespace ns_Db
 			int nPosExtradata  = m_strConnection.IndexOf( "; Jet OLEDB:"  );
 			
 			string strDatabase = m_strConnection.Substring( nPosDataSource, nPosExtradata - nPosDataSource );
-			string strBackup   = strDatabase.Replace( "accdb", "bak" );
-			string strSQL	   = m_strConnection.Replace( "accdb", "bak" );
+			string strBackup   = Path.ChangeExtension( strDatabase, "bak" );
+			string strSQL	   = m_strConnection.Replace( strDatabase, strBackup );
 			
 			File.Delete( strBackup );
 			
@@ -472,9 +472,12 @@ namespace ns_Db
 			
 			strSQL += " WHERE ID = ?";
 			
-			m_cmd.Parameters.AddWithValue( "ID", nID );
+			OleDbParameter parameterID = m_cmd.Parameters.AddWithValue( "ID", nID );
 
-			return execute_write( strSQL );
+			int nRecords = execute_write( strSQL );
+			m_cmd.Parameters.Remove( parameterID );
+
+			return nRecords;
 		}
 			
 		//--------
@@ -535,13 +538,21 @@ namespace ns_Db
 		{
 			string strSQL = "";
 			
+			// the ID's placeholder goes last, so that it limits all the fields' terms
+			if ( m_cmd.Parameters.Contains( "[ID]" ) )
+			{
+				OleDbParameter parameterID = m_cmd.Parameters[ "[ID]" ];
+				m_cmd.Parameters.Remove( parameterID );
+				m_cmd.Parameters.Add( parameterID );
+			}
+
 			bool bFirst = true;
 			foreach ( OleDbParameter parameter in m_cmd.Parameters )
 			{
 				if ( parameter.ParameterName == "[ID]" )
 				{
 					if ( ! bFirst )
-						strSQL += " AND ";
+						strSQL = "( " + strSQL + " ) AND ";
 					
 					strSQL += "( ID <> ? )";
 				}
@@ -619,9 +630,12 @@ namespace ns_Db
 		{
 			string strSQL = "SELECT TOP 1 * FROM " + strTable + " WHERE ID = ?";
 			
-			m_cmd.Parameters.AddWithValue( "ID", nID );
+			OleDbParameter parameterID = m_cmd.Parameters.AddWithValue( "ID", nID );
 			
-			return read( strSQL );
+			int nRecords = read( strSQL );
+			m_cmd.Parameters.Remove( parameterID );
+
+			return nRecords;
 		}
 		
 		//--------------

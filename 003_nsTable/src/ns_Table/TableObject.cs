@@ -93,7 +93,7 @@ namespace ns_Table
         public override bool modify(int nID)
         {
             this.m_nError = 0;
-            if (!this.Fields.validate<F>(false))
+            if (!this.Fields.validate<F>(this.m_bForceValidation))
             {
                 this.m_nError = 1;
                 return false;

@@ -56,6 +56,9 @@ namespace Tests.nsLog
             Assert.Equal( 1, strFile.Split( new[] { "<TR>\r\n<TD>dev1</TD>\r\n<TD>a</TD>" }, StringSplitOptions.None ).Length - 1 );
             Assert.Equal( 1, strFile.Split( new[] { "<TR>\r\n<TD>dev1</TD>\r\n<TD>b</TD>" }, StringSplitOptions.None ).Length - 1 );
             Assert.EndsWith( "</TABLE>\r\n</BODY></HTML>", strFile );
+
+            System.Threading.Tasks.Parallel.For( 0, 40, n => Log.log_IoT( strApp, "dev2", "<TR>\r\n<TD>" + n + "</TD>\r\n</TR>\r\n", "" ) );
+            Assert.Equal( 40, FILE.read_text( day_file( "_" + strApp ) ).Split( new[] { "<TD>dev2</TD>" }, StringSplitOptions.None ).Length - 1 );
         }
     }
 }

@@ -105,6 +105,8 @@ namespace Tests.nsLog
             Assert.Equal( new[] { typeof( Item ) }, types.extraTypes() );
             Assert.Equal( "one", ( (Item)read.m_aObjects[0] ).m_str );
             Assert.Equal( 5, read.m_aObjects[1] );
+            read.add( 6 );
+            Assert.Equal( new object[] { 5, 6 }, new[] { read.m_aObjects[1], read.m_aObjects[2] } );
         }
     }
 }

@@ -160,6 +160,16 @@ namespace Tests.nsLog
             Assert.True( bWaitedForEnd );
             Assert.True( released.WaitOne( 2000 ) );
             Assert.InRange( nWaited, 280, 2000 );
+
+            critical.operation_wait();
+            critical.begin();
+            ManualResetEvent counted = new ManualResetEvent( false );
+            new Thread( () => { critical.operation_begin(); counted.Set(); critical.operation_end(); } ).Start();
+            bool bCountedAfterEnd = !counted.WaitOne( 200 );
+            critical.end();
+
+            Assert.True( bCountedAfterEnd );
+            Assert.True( counted.WaitOne( 2000 ) );
         }
     }
 }

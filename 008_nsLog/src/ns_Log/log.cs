@@ -200,43 +200,46 @@ namespace ns_Log
 
         public static void log_IoT(string strAppName, string strIoT, string strRows, string strExclude)
         {
-            if (!Directory.Exists(m_strDirectory))
+            lock (lockThread)
             {
-                Directory.CreateDirectory(m_strDirectory);
-            }
-
-            string strLogFile = m_strDirectory + string.Format("{0}_{1}.html", DateTime.Now.ToString("yyyy_MM_dd"), strAppName);
-            string strFileContent;
-
-            using (FileStream fileStream = new FileStream(strLogFile, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite))
-            using (StreamReader reader = new StreamReader(fileStream))
-            {
-                strFileContent = reader.ReadToEnd();
-            }
-
-            if (strFileContent.Length == 0)
-            {
-                strFileContent = HEADER_BEGIN;
-                strFileContent += "[ ";
-                strFileContent += strAppName;
-                strFileContent += " ]  log file";
-                strFileContent += HEADER_END;
-            }
-            else
-            {
-                int nHtmlEndIndex = strFileContent.IndexOf(HTML_END);
-                if (nHtmlEndIndex >= 0)
+                if (!Directory.Exists(m_strDirectory))
                 {
-                    strFileContent = strFileContent.Remove(nHtmlEndIndex);
+                    Directory.CreateDirectory(m_strDirectory);
                 }
-            }
 
-            strFileContent += rows(strRows, strExclude, strIoT);
-            strFileContent += HTML_END;
-            using (StreamWriter sw = new StreamWriter(strLogFile))
-            {
-                sw.Write(strFileContent);
-                sw.Flush();
+                string strLogFile = m_strDirectory + string.Format("{0}_{1}.html", DateTime.Now.ToString("yyyy_MM_dd"), strAppName);
+                string strFileContent;
+
+                using (FileStream fileStream = new FileStream(strLogFile, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite))
+                using (StreamReader reader = new StreamReader(fileStream))
+                {
+                    strFileContent = reader.ReadToEnd();
+                }
+
+                if (strFileContent.Length == 0)
+                {
+                    strFileContent = HEADER_BEGIN;
+                    strFileContent += "[ ";
+                    strFileContent += strAppName;
+                    strFileContent += " ]  log file";
+                    strFileContent += HEADER_END;
+                }
+                else
+                {
+                    int nHtmlEndIndex = strFileContent.IndexOf(HTML_END);
+                    if (nHtmlEndIndex >= 0)
+                    {
+                        strFileContent = strFileContent.Remove(nHtmlEndIndex);
+                    }
+                }
+
+                strFileContent += rows(strRows, strExclude, strIoT);
+                strFileContent += HTML_END;
+                using (StreamWriter sw = new StreamWriter(strLogFile))
+                {
+                    sw.Write(strFileContent);
+                    sw.Flush();
+                }
             }
         }
 

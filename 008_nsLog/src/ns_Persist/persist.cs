@@ -197,6 +197,7 @@ namespace ns_Persist
 
         public void add(object o)
         {
+            m_list = new ArrayList(m_aObjects ?? new object[0]);
             m_list.Add(o);
             m_aObjects = m_list.ToArray();
         }
@@ -204,7 +205,7 @@ namespace ns_Persist
         public Type[] extraTypes()
         {
             List<Type> types = new List<Type>();
-            foreach (var o in m_aObjects)
+            foreach (var o in m_aObjects ?? new object[0])
             {
                 if (o.GetType().IsClass)
                 {

@@ -297,7 +297,18 @@ namespace ns_Thread
 
         public void operation_begin()
         {
-            Interlocked.Increment(ref m_nOperations);
+            // counts only while no critical section has begun; else waits for its end
+            while (true)
+            {
+                Interlocked.Increment(ref m_nOperations);
+                if (m_eventOperation.WaitOne(0))
+                {
+                    break;
+                }
+
+                Interlocked.Decrement(ref m_nOperations);
+                m_eventOperation.WaitOne();
+            }
         }
 
         public void operation_end()

@@ -32,6 +32,7 @@ namespace ns_WebDataClient
 
 		public bool send()
 		{
+			if(IsBusy) return false;
 			m_dataTable.Rows.Clear();
 			foreach(string strParameter in m_data.Keys)
 			{

@@ -72,6 +72,10 @@ namespace Tests.nsInterfaceClient
             table.Rows.Add( "Ana" );
             IServiceResponse response = new XmlClient().send( table, new System.Collections.Specialized.NameValueCollection { { "OPERATION", "ECHO" } } );
             Assert.Equal( "Ana", response.m_xml.m_table.Rows[0]["Nume"] );
+            HttpClient http = new HttpClient( null );
+            http.m_request.m_xml.m_String = "<Nume>Ștefan</Nume>";
+            http.request( "XML", new System.Collections.Specialized.NameValueCollection { { "OPERATION", "ECHO" } } );
+            Assert.Equal( "<Nume>Ștefan</Nume>", http.m_response.m_xml.m_String );
         }
 
         [Fact]
@@ -101,6 +105,14 @@ namespace Tests.nsInterfaceClient
             DataSet kept = new DataSet();
             kept.ReadXml( Host.folder( "WebData" ) + "Uscator7.xml" );
             Assert.Equal( new[] { "Temperatura=62", "Umiditate=12" }, kept.Tables[0].Rows.Cast<DataRow>().Select( row => row[0] + "=" + row[1] ) );
+            client.set( "Temperatura", "64" );
+            Assert.True( client.send() );
+            client.set( "Temperatura", "65" );
+            Assert.False( client.send() );
+            while ( client.IsBusy ) Thread.Sleep( 10 );
+            kept = new DataSet();
+            kept.ReadXml( Host.folder( "WebData" ) + "Uscator7.xml" );
+            Assert.Equal( "64", kept.Tables[0].Rows[0][1] );
 
             try
             {

@@ -80,7 +80,7 @@ namespace ns_HttpClient
                     }
                     else if (m_request.m_xml.m_String != null)
                     {
-                        byte[] content = Encoding.ASCII.GetBytes(m_request.m_xml.m_String);
+                        byte[] content = Encoding.UTF8.GetBytes(m_request.m_xml.m_String);
                         httpWebRequest.ContentLength = content.Length;
                         httpWebRequest.ContentType = "text/xml";
                         using (Stream stream = httpWebRequest.GetRequestStream())

@@ -116,7 +116,7 @@ namespace ns_IHtmlServer
                     if ( strAccept != null )
                     {
                         string      strFilesDirectory = files_directory();
-                        string      strFilespec = strFilesDirectory + "\\" + strRelativeUrl;
+                        string      strFilespec = strFilesDirectory + "\\" + Uri.UnescapeDataString( strRelativeUrl );
                         string[]    strings = strAccept.Split(',');
                         
                         if ( !is_within_folder( strFilesDirectory, strFilespec ) )

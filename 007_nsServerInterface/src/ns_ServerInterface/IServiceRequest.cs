@@ -37,7 +37,7 @@ namespace ns_ServerInterface
                     if ( strParameters != "?" )
                         strParameters += "&";
 
-                    strParameters += strParameter + "=" + parameters[ strParameter ];
+                    strParameters += strParameter + "=" + System.Net.WebUtility.UrlEncode( parameters[ strParameter ] );
                 }
             }
             

@@ -79,6 +79,20 @@ namespace Tests.nsControls
         }
 
         [Fact]
+        public void ListTable_puts_the_values_under_their_columns_past_a_hidden_column()
+        {
+            List list = new List();
+            using ( Host.show( list ) )
+            {
+                DataTable dataTable = clienti();
+                dataTable.Columns.Add( "Tara", typeof( string ), "'RO'" );   // after the hidden Nota
+                list.fill( dataTable );
+                Assert.Equal( "Tara", list.Columns[4].Text );
+                Assert.Equal( "RO", list.Items[0].SubItems[4].Text );
+            }
+        }
+
+        [Fact]
         public void ComboBox_placeholder_goes_on_drop_down_unless_kept_refresh_keeps_the_selection_and_ComboList_takes_any_text()
         {
             Combo combo = new Combo(), comboKept = new Combo();

@@ -71,7 +71,7 @@ namespace ns_Controls
                             break;
                         default:
                             if (dataTable.is_column_hide(dataColumn.Ordinal)) continue;
-                            m_nColIndex = bIDGet ? dataColumn.Ordinal - 1 : dataColumn.Ordinal;
+                            m_nColIndex = Columns[dataColumn.ColumnName].Index;
                             if (!on_row(dataRow[dataColumn], dataColumn.ColumnName))
                                 do_default(dataRow[dataColumn]);
                             break;

@@ -40,6 +40,7 @@ namespace ns_Controls {
                 strMask += new string('0', nZecimale);
 
                 ValidatingType = typeof(float);
+                TextMaskFormat = MaskFormat.IncludeLiterals;
             }
 
             Mask = strMask;

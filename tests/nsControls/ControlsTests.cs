@@ -160,6 +160,15 @@ namespace Tests.nsControls
         }
 
         [Fact]
+        public void DatePicker_keeps_the_date_set_before_it_is_created()
+        {
+            _DatePicker datePicker = new _DatePicker { ShowCheckBox = true };
+            datePicker.Value = new DateTime( 2024, 3, 15 );
+            using ( Host.show( datePicker ) )
+                Assert.Equal( new DateTime( 2024, 3, 15 ), datePicker.Value );
+        }
+
+        [Fact]
         public void ToolStrip_renderer_bevels_the_buttons_and_move_last_inserts_before_the_last()
         {
             _ToolStrip toolStrip = new _ToolStrip();

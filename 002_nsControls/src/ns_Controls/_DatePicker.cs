@@ -24,7 +24,7 @@ namespace ns_Controls {
         protected override void OnCreateControl() {
             base.OnCreateControl();
 
-            base.Value = DateTime.Now.Date;
+            base.Value = base.Value.Date;
         }
 
         public new DateTime Value {

@@ -160,12 +160,17 @@ namespace Tests.nsControls
         }
 
         [Fact]
-        public void DatePicker_keeps_the_date_set_before_it_is_created()
+        public void Pickers_keep_the_values_set_before_they_are_created()
         {
             _DatePicker datePicker = new _DatePicker { ShowCheckBox = true };
+            _TimePicker timePicker = new _TimePicker { ShowCheckBox = true, CustomFormat = "HH:mm" };
             datePicker.Value = new DateTime( 2024, 3, 15 );
-            using ( Host.show( datePicker ) )
+            timePicker.time = 570;
+            using ( Host.show( datePicker, timePicker ) )
+            {
                 Assert.Equal( new DateTime( 2024, 3, 15 ), datePicker.Value );
+                Assert.Equal( 570, timePicker.time );
+            }
         }
 
         [Fact]

@@ -22,7 +22,8 @@ namespace ns_Controls {
         }
 
         /// <summary>
-        /// Last value given to time; OnCreateControl reads it to decide the initial check state.
+        /// Last value given to time; OnCreateControl reads it to decide the initial value and check
+        /// state.
         /// </summary>
         int m_time = -1;
 
@@ -34,7 +35,7 @@ namespace ns_Controls {
             base.OnCreateControl();
 
             Text = "00:00";
-            Value = DateTime.Today.AddSeconds(1);
+            Value = m_time >= 0 ? DateTime.Today.AddMinutes((double)m_time) : DateTime.Today.AddSeconds(1);
             Checked = m_time >= 0;
             custom_format();
 

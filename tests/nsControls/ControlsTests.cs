@@ -127,6 +127,21 @@ namespace Tests.nsControls
         }
 
         [Fact]
+        public void ComboBox_refresh_keeps_the_display_column_given_to_fill()
+        {
+            Combo combo = new Combo();
+            using ( Host.show( combo ) )
+            {
+                Func<DataTable> coduri = () => { DataTable dataTable = orase(); dataTable.Columns.Add( "Cod", typeof( string ), "'C' + ID" ); return dataTable; };
+                combo.fill( coduri(), false, "Cod" );
+                combo.ID = 3;
+                Assert.Equal( "C3", combo.Text );
+                combo.refresh( coduri() );
+                Assert.Equal( "C3", combo.Text );
+            }
+        }
+
+        [Fact]
         public void Pickers_and_number_box_round_trip_their_values()
         {
             _DatePicker datePicker = new _DatePicker { ShowCheckBox = true };

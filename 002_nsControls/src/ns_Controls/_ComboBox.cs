@@ -14,6 +14,10 @@ namespace ns_Controls {
         /// reuses it.
         /// </summary>
         bool m_bAddEmpty = false;
+        /// <summary>
+        /// Display column given to fill; refresh reuses it.
+        /// </summary>
+        string m_strColName = null;
 
         private System.ComponentModel.IContainer components = null;
 
@@ -27,6 +31,7 @@ namespace ns_Controls {
 
         public void fill(DataTable dataTable, bool bAddEmpty, string strColName = null) {
             m_bAddEmpty = bAddEmpty;
+            m_strColName = strColName;
 
             // Column 0 must accept 0 and column 1 must accept an empty string; the row goes into
             // the caller's own table.
@@ -56,7 +61,7 @@ namespace ns_Controls {
         public void refresh(DataTable dataTable) {
             object objValue = SelectedIndex >= 0 ? SelectedValue : null;
 
-            fill(dataTable, m_bAddEmpty);
+            fill(dataTable, m_bAddEmpty, m_strColName);
 
             if (objValue != null)
                 SelectedValue = objValue;

@@ -94,7 +94,8 @@ namespace ns_Controls
         {
             Color clrBack = on_column_header(e.ColumnIndex, e.Header.Text);
             if (clrBack != Color.Empty)
-                e.Graphics.FillRectangle(new SolidBrush(clrBack), e.Bounds);
+                using (SolidBrush brushBack = new SolidBrush(clrBack))
+                    e.Graphics.FillRectangle(brushBack, e.Bounds);
             else
                 e.Graphics.FillRectangle(Brushes.LightGray, e.Bounds);
 

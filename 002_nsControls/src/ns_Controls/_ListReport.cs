@@ -116,6 +116,8 @@ namespace ns_Controls
                     fonttext = new Font(m_header.m_font, FontStyle.Underline);
             }
             e.Graphics.DrawString(e.Header.Text.Replace('_', '\n'), fonttext, brush, e.Bounds, m_sfHeader);
+            if (fonttext != m_header.m_font)
+                fonttext.Dispose();
         }
 
         /// <summary>

@@ -75,7 +75,7 @@ namespace ControlsExample
             listTable.fill( clienti(), 2 );
         }
 
-        // Shown: under Mono the pickers are created after Load, and they reset their values on creation
+        // Shown: under Mono the pickers are created after Load
         protected override void OnShown( EventArgs e )
         {
             base.OnShown( e );

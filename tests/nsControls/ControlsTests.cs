@@ -79,6 +79,20 @@ namespace Tests.nsControls
         }
 
         [Fact]
+        public void ListTable_puts_the_values_under_their_columns_past_a_hidden_column()
+        {
+            List list = new List();
+            using ( Host.show( list ) )
+            {
+                DataTable dataTable = clienti();
+                dataTable.Columns.Add( "Tara", typeof( string ), "'RO'" );   // after the hidden Nota
+                list.fill( dataTable );
+                Assert.Equal( "Tara", list.Columns[4].Text );
+                Assert.Equal( "RO", list.Items[0].SubItems[4].Text );
+            }
+        }
+
+        [Fact]
         public void ComboBox_placeholder_goes_on_drop_down_unless_kept_refresh_keeps_the_selection_and_ComboList_takes_any_text()
         {
             Combo combo = new Combo(), comboKept = new Combo();
@@ -113,6 +127,21 @@ namespace Tests.nsControls
         }
 
         [Fact]
+        public void ComboBox_refresh_keeps_the_display_column_given_to_fill()
+        {
+            Combo combo = new Combo();
+            using ( Host.show( combo ) )
+            {
+                Func<DataTable> coduri = () => { DataTable dataTable = orase(); dataTable.Columns.Add( "Cod", typeof( string ), "'C' + ID" ); return dataTable; };
+                combo.fill( coduri(), false, "Cod" );
+                combo.ID = 3;
+                Assert.Equal( "C3", combo.Text );
+                combo.refresh( coduri() );
+                Assert.Equal( "C3", combo.Text );
+            }
+        }
+
+        [Fact]
         public void Pickers_and_number_box_round_trip_their_values()
         {
             _DatePicker datePicker = new _DatePicker { ShowCheckBox = true };
@@ -142,6 +171,20 @@ namespace Tests.nsControls
                 decimals.precision( 3, 2 );
                 decimals.fValue = 123.45f;
                 Assert.Equal( 123.45f, decimals.fValue );
+            }
+        }
+
+        [Fact]
+        public void Pickers_keep_the_values_set_before_they_are_created()
+        {
+            _DatePicker datePicker = new _DatePicker { ShowCheckBox = true };
+            _TimePicker timePicker = new _TimePicker { ShowCheckBox = true, CustomFormat = "HH:mm" };
+            datePicker.Value = new DateTime( 2024, 3, 15 );
+            timePicker.time = 570;
+            using ( Host.show( datePicker, timePicker ) )
+            {
+                Assert.Equal( new DateTime( 2024, 3, 15 ), datePicker.Value );
+                Assert.Equal( 570, timePicker.time );
             }
         }
 

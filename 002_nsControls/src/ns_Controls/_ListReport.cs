@@ -94,7 +94,8 @@ namespace ns_Controls
         {
             Color clrBack = on_column_header(e.ColumnIndex, e.Header.Text);
             if (clrBack != Color.Empty)
-                e.Graphics.FillRectangle(new SolidBrush(clrBack), e.Bounds);
+                using (SolidBrush brushBack = new SolidBrush(clrBack))
+                    e.Graphics.FillRectangle(brushBack, e.Bounds);
             else
                 e.Graphics.FillRectangle(Brushes.LightGray, e.Bounds);
 
@@ -115,6 +116,8 @@ namespace ns_Controls
                     fonttext = new Font(m_header.m_font, FontStyle.Underline);
             }
             e.Graphics.DrawString(e.Header.Text.Replace('_', '\n'), fonttext, brush, e.Bounds, m_sfHeader);
+            if (fonttext != m_header.m_font)
+                fonttext.Dispose();
         }
 
         /// <summary>

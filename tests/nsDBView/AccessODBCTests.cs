@@ -67,6 +67,8 @@ namespace Tests.nsDBView
             Assert.Equal( 0, dtSchema.Rows.Count );
             Assert.True( DateTime.Now - dtMin < TimeSpan.FromMinutes( 1 ) );
             Assert.Equal( new[] { "Error", "Error", "Error", "Error" }, captions );
+            Assert.False( cAccessODBC.bInitialize( strFile + ".missing" ) );
+            Assert.True( cAccessODBC.bInitialize( strFile ) );
         }
 
         [Fact]

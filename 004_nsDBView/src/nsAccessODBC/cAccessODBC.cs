@@ -50,6 +50,9 @@ namespace nsAccessODBC
             {
                 //log message
                 LogTxt.vLogMessage(" < ERROR > ", "Error while reading DB.\r\n" + sqlConnect.ToString() + "\r\n");
+
+                //no connection was opened
+                odbcCurrentConnection = null;
             }
 
             //connection succeden 

@@ -80,8 +80,8 @@ namespace Tests.nsDBView
             bAlarms[0, 1, 2] = true;
             bAlarms[1, 1, 7] = true;
             CultureInfo culture = Thread.CurrentThread.CurrentCulture;
-            // Jet reads the text date in the machine's format; SQLite compares text, so the test writes ISO dates
-            Thread.CurrentThread.CurrentCulture = new CultureInfo( "sv-SE" );
+            // the date goes as a date, not as the culture's text (day first here), so the reads find it
+            Thread.CurrentThread.CurrentCulture = new CultureInfo( "ro-RO" );
             try
             {
                 cAccessODBC.bInitialize( strFile );

@@ -559,7 +559,7 @@ namespace nsAccessODBC
 
                             // Add the necessary parameters.
                             odbcCmd.Parameters.AddWithValue("@Board_ID", u16_BoardID.ToString());
-                            odbcCmd.Parameters.AddWithValue("@Save_Date", MyDateTime.ToString());
+                            odbcCmd.Parameters.AddWithValue("@Save_Date", MyDateTime);
                             odbcCmd.Parameters.AddWithValue("@S1", f_S1.ToString("F1", en_US));
                             odbcCmd.Parameters.AddWithValue("@S2", f_S2.ToString("F1", en_US));
                             odbcCmd.Parameters.AddWithValue("@S3", f_S3.ToString("F1", en_US));

@@ -616,13 +616,12 @@ namespace nsAccessODBC
 
                 OdbcCommand myCommand = new OdbcCommand(selectCommand, odbcCurrentConnection);
 
-                OdbcDataReader myReader = myCommand.ExecuteReader();
-
                 //read database using odbc settings
-                OdbcDataAdapter myAdapter = new OdbcDataAdapter(selectCommand, odbcCurrentConnection);
+                OdbcDataAdapter myAdapter = new OdbcDataAdapter(myCommand);
 
                 //fill data set using dataAdapter
                 myAdapter.Fill(myDataSet);
+                myCommand.Dispose();
 
      
             }

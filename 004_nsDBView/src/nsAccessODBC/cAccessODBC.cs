@@ -70,6 +70,7 @@ namespace nsAccessODBC
                 if (odbcCurrentConnection != null)
                 {
                     odbcCurrentConnection.Close();
+                    odbcCurrentConnection = null;
                 }
             }
             //closing connection failed catch exception and log to txt file

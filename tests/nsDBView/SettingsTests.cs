@@ -92,7 +92,7 @@ namespace Tests.nsDBView
             Assert.Equal( 12.35, xRead.dYmax );
 
             cChart.strDisplaySetup xMissing = cSettings.xGetDisplaySetup( 5 );
-            Assert.Equal( 0, xMissing.iIndex );
+            Assert.Equal( 5, xMissing.iIndex );   // saving it writes [DISPLAY_CONFIG5], not setup 0's section
             Assert.True( xMissing.bAutoSize );
             Assert.True( double.IsNaN( xMissing.dYmax ) );
         }

@@ -210,12 +210,13 @@ namespace nsSettings
         }
         public static cChart.strDisplaySetup xGetDisplaySetup(int iIndex)
         {
-            // Starts from the default setup, so any key that cannot be read keeps its default
-            // value.
+            // Starts from the default setup with the requested index, so any key that cannot be
+            // read keeps that value, even when the section was never saved.
             cChart.strDisplaySetup xAxis = xDefaultDisplaySetup();
+            xAxis.iIndex = iIndex;
             try
             {
-                // iIndex is taken from the stored entry, not from the argument.
+                // A stored iIndex entry replaces the argument.
                 xAxis.iIndex = Convert.ToInt32(iniFile.vReadValue("DISPLAY_CONFIG" + iIndex.ToString(), "iIndex"));
                 xAxis.bAutoSize = Convert.ToBoolean(iniFile.vReadValue("DISPLAY_CONFIG" + iIndex.ToString(), "bAutoSize"));
                 xAxis.dYmin = Convert.ToDouble(iniFile.vReadValue("DISPLAY_CONFIG" + iIndex.ToString(), "dYmin"));

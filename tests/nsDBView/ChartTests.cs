@@ -88,6 +88,10 @@ namespace Tests.nsDBView
             Assert.InRange( 90, view( chart.ChartAreas[0].AxisX )[0], view( chart.ChartAreas[0].AxisX )[1] );
             Assert.Equal( 90, arrow.X );
             Assert.Equal( 51, arrow.Height );
+            Assert.Equal( new double[] { 40, 90 }, view( chart.ChartAreas[0].AxisX ) );   // panned, as wide as before
+            chart.ChartAreas[0].CursorX.Position = 10;
+            cChart.vSetArrowCursor( chart );
+            Assert.Equal( new double[] { 10, 60 }, view( chart.ChartAreas[0].AxisX ) );
 
             cChart.vClearZoomYLimits( chart, 10, 90 );
             Assert.Equal( new double[] { 0, 100 }, view( chart.ChartAreas[0].AxisX ) );

@@ -93,7 +93,7 @@ namespace nsChart
                 double dMin;
                 double dMax;
                 dCenter = dPosition - dXMax;
-                dMin = dXMin + 2 * dCenter;
+                dMin = dXMin + dCenter;
                 dMax = dXMax + dCenter;
                 chartRemote.ChartAreas[0].AxisX.ScaleView.Zoom((int)dMin, (int)dMax);
             }
@@ -103,7 +103,7 @@ namespace nsChart
                 double dMax;
                 dCenter = dXMin - dPosition;
                 dMin = dXMin - dCenter;
-                dMax = dXMax - 2 * dCenter;
+                dMax = dXMax - dCenter;
                 chartRemote.ChartAreas[0].AxisX.ScaleView.Zoom((int)dMin, (int)dMax);
             }
 

@@ -66,6 +66,16 @@ namespace Tests.nsDBView
         }
 
         [Fact]
+        public void a_table_without_rows_gives_empty_series()
+        {
+            Chart chart = new_chart();
+            DataTable dt = table( "A" );
+            dt.Rows.Clear();
+            cChart.vDisplayDataOnChart( chart, dt, cSettings.xDefaultDisplaySetup(), new ProgressBar() );
+            Assert.Empty( chart.Series.Single().Points );
+        }
+
+        [Fact]
         public void zoom_in_and_out_around_the_click_fit_and_the_arrow_cursor()
         {
             Chart chart = new_chart();

@@ -492,7 +492,7 @@ namespace nsChart
                 ss[iColumn].IsVisibleInLegend = true;
                 ss[iColumn].IsXValueIndexed = true;
                 ss[iColumn].ChartType = SeriesChartType.Line;
-                if (bDisplaySeries[iColumn] == true)
+                if (bDisplaySeries[iColumn] == true && dtChartDataTable.Rows.Count > 0)
                 {
                     if (Regex.IsMatch(dtChartDataTable.Rows[0][iColumn + 1].ToString(), "[a-zA-Z]") == false)
                     {

@@ -546,6 +546,7 @@ namespace nsChart
             ev.Graphics.DrawString("Printed at: " + DateTime.Now.ToString(), drawFont, Brushes.Black, Convert.ToInt32(height * 100 / 1400), Convert.ToInt32(width * 40 / 850));
             cChartToPrint.Printing.PrintPaint(ev.Graphics, chartRect);
             ev.Graphics.DrawString("Database Name: " + sDatabaseNameToPrint, drawFont, Brushes.Black, Convert.ToInt32(height * 100 / 1400), Convert.ToInt32(width * 790 / 850));
+            drawFont.Dispose();
         }
     }
 

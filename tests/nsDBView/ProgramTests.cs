@@ -79,6 +79,22 @@ namespace Tests.nsDBView
         }
 
         [Fact]
+        public void a_new_log_file_in_the_same_minute_keeps_the_messages_before_it()
+        {
+            while( DateTime.Now.Second > 45 )
+                Thread.Sleep( 1000 );
+            string strMark = Guid.NewGuid().ToString( "N" );
+            for( int i = 0; i < 1000; i++ )     // 1000 messages a file: a new one starts
+                LogTxt.vLogMessage( "< INFO >", "one of many" );
+            LogTxt.vLogMessage( "< INFO >", strMark );
+            for( int i = 0; i < 1000; i++ )     // and another, of the same minute
+                LogTxt.vLogMessage( "< INFO >", "one of many" );
+
+            string[] strFiles = Directory.GetFiles( Path.Combine( DBView.program_folder, "log" ), "*.txt" );
+            Assert.Contains( strFiles, f => File.ReadAllText( f ).Contains( strMark ) );
+        }
+
+        [Fact]
         public void numeric_types()
         {
             Assert.True( Util.IsNumericType( 1 ) );

@@ -178,17 +178,15 @@ namespace nsFileSystem
                     //get log file path def in sGetFilePath
                     sLogFilePath = sGetFilePath(sLogDirectoryPath);
 
-                    //Check if file already exists. If yes, delete it. 
-                    if (System.IO.File.Exists(sLogFilePath))
+                    //Check if file already exists. If not, create it; a file of the same minute is appended to.
+                    if (!System.IO.File.Exists(sLogFilePath))
                     {
-                        System.IO.File.Delete(sLogFilePath);
+                        //constructor file
+                        fs = System.IO.File.Create(sLogFilePath);
+
+                        //close file
+                        fs.Close();
                     }
-
-                    //constructor file
-                    fs = System.IO.File.Create(sLogFilePath);
-
-                    //close file
-                    fs.Close();
 
 
 

@@ -70,7 +70,6 @@ namespace nsAccessODBC
                 if (odbcCurrentConnection != null)
                 {
                     odbcCurrentConnection.Close();
-                    odbcCurrentConnection = null;
                 }
             }
             //closing connection failed catch exception and log to txt file
@@ -81,7 +80,7 @@ namespace nsAccessODBC
             }
 
             //connection is closed 
-            return (odbcCurrentConnection == null) ? true : false;
+            return (odbcCurrentConnection == null || odbcCurrentConnection.State == ConnectionState.Closed) ? true : false;
 
         }
 

@@ -66,6 +66,16 @@ namespace Tests.nsDBView
         }
 
         [Fact]
+        public void a_table_without_rows_gives_empty_series()
+        {
+            Chart chart = new_chart();
+            DataTable dt = table( "A" );
+            dt.Rows.Clear();
+            cChart.vDisplayDataOnChart( chart, dt, cSettings.xDefaultDisplaySetup(), new ProgressBar() );
+            Assert.Empty( chart.Series.Single().Points );
+        }
+
+        [Fact]
         public void zoom_in_and_out_around_the_click_fit_and_the_arrow_cursor()
         {
             Chart chart = new_chart();
@@ -88,6 +98,10 @@ namespace Tests.nsDBView
             Assert.InRange( 90, view( chart.ChartAreas[0].AxisX )[0], view( chart.ChartAreas[0].AxisX )[1] );
             Assert.Equal( 90, arrow.X );
             Assert.Equal( 51, arrow.Height );
+            Assert.Equal( new double[] { 40, 90 }, view( chart.ChartAreas[0].AxisX ) );   // panned, as wide as before
+            chart.ChartAreas[0].CursorX.Position = 10;
+            cChart.vSetArrowCursor( chart );
+            Assert.Equal( new double[] { 10, 60 }, view( chart.ChartAreas[0].AxisX ) );
 
             cChart.vClearZoomYLimits( chart, 10, 90 );
             Assert.Equal( new double[] { 0, 100 }, view( chart.ChartAreas[0].AxisX ) );

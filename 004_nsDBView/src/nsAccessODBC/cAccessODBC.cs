@@ -50,6 +50,9 @@ namespace nsAccessODBC
             {
                 //log message
                 LogTxt.vLogMessage(" < ERROR > ", "Error while reading DB.\r\n" + sqlConnect.ToString() + "\r\n");
+
+                //no connection was opened
+                odbcCurrentConnection = null;
             }
 
             //connection succeden 
@@ -77,7 +80,7 @@ namespace nsAccessODBC
             }
 
             //connection is closed 
-            return (odbcCurrentConnection == null) ? true : false;
+            return (odbcCurrentConnection == null || odbcCurrentConnection.State == ConnectionState.Closed) ? true : false;
 
         }
 
@@ -556,7 +559,7 @@ namespace nsAccessODBC
 
                             // Add the necessary parameters.
                             odbcCmd.Parameters.AddWithValue("@Board_ID", u16_BoardID.ToString());
-                            odbcCmd.Parameters.AddWithValue("@Save_Date", MyDateTime.ToString());
+                            odbcCmd.Parameters.AddWithValue("@Save_Date", MyDateTime);
                             odbcCmd.Parameters.AddWithValue("@S1", f_S1.ToString("F1", en_US));
                             odbcCmd.Parameters.AddWithValue("@S2", f_S2.ToString("F1", en_US));
                             odbcCmd.Parameters.AddWithValue("@S3", f_S3.ToString("F1", en_US));
@@ -613,13 +616,12 @@ namespace nsAccessODBC
 
                 OdbcCommand myCommand = new OdbcCommand(selectCommand, odbcCurrentConnection);
 
-                OdbcDataReader myReader = myCommand.ExecuteReader();
-
                 //read database using odbc settings
-                OdbcDataAdapter myAdapter = new OdbcDataAdapter(selectCommand, odbcCurrentConnection);
+                OdbcDataAdapter myAdapter = new OdbcDataAdapter(myCommand);
 
                 //fill data set using dataAdapter
                 myAdapter.Fill(myDataSet);
+                myCommand.Dispose();
 
      
             }

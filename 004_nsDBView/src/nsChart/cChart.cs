@@ -93,7 +93,7 @@ namespace nsChart
                 double dMin;
                 double dMax;
                 dCenter = dPosition - dXMax;
-                dMin = dXMin + 2 * dCenter;
+                dMin = dXMin + dCenter;
                 dMax = dXMax + dCenter;
                 chartRemote.ChartAreas[0].AxisX.ScaleView.Zoom((int)dMin, (int)dMax);
             }
@@ -103,7 +103,7 @@ namespace nsChart
                 double dMax;
                 dCenter = dXMin - dPosition;
                 dMin = dXMin - dCenter;
-                dMax = dXMax - 2 * dCenter;
+                dMax = dXMax - dCenter;
                 chartRemote.ChartAreas[0].AxisX.ScaleView.Zoom((int)dMin, (int)dMax);
             }
 
@@ -492,7 +492,7 @@ namespace nsChart
                 ss[iColumn].IsVisibleInLegend = true;
                 ss[iColumn].IsXValueIndexed = true;
                 ss[iColumn].ChartType = SeriesChartType.Line;
-                if (bDisplaySeries[iColumn] == true)
+                if (bDisplaySeries[iColumn] == true && dtChartDataTable.Rows.Count > 0)
                 {
                     if (Regex.IsMatch(dtChartDataTable.Rows[0][iColumn + 1].ToString(), "[a-zA-Z]") == false)
                     {
@@ -546,6 +546,7 @@ namespace nsChart
             ev.Graphics.DrawString("Printed at: " + DateTime.Now.ToString(), drawFont, Brushes.Black, Convert.ToInt32(height * 100 / 1400), Convert.ToInt32(width * 40 / 850));
             cChartToPrint.Printing.PrintPaint(ev.Graphics, chartRect);
             ev.Graphics.DrawString("Database Name: " + sDatabaseNameToPrint, drawFont, Brushes.Black, Convert.ToInt32(height * 100 / 1400), Convert.ToInt32(width * 790 / 850));
+            drawFont.Dispose();
         }
     }
 

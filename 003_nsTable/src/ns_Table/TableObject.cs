@@ -79,10 +79,10 @@ namespace ns_Table
             {
                 this.m_table.parameters_clear();
                 this.m_table.parameters(this.Fields, false);
-                int num = this.m_table.insert();
-                if (num > 0)
+                int nNewID = this.m_table.insert();
+                if (nNewID > 0)
                 {
-                    nID = num;
+                    nID = nNewID;
                     return true;
                 }
                 this.m_nError = 3;
@@ -103,12 +103,12 @@ namespace ns_Table
             {
                 this.m_table.parameters_clear();
                 this.m_table.parameters(this.Fields, false);
-                int num = this.m_table.update(nID);
-                if (num > 0)
+                int nRecords = this.m_table.update(nID);
+                if (nRecords > 0)
                 {
                     return true;
                 }
-                this.m_nError = (num < 0) ? 3 : 2;
+                this.m_nError = (nRecords < 0) ? 3 : 2;
             }
             return false;
         }
@@ -124,13 +124,13 @@ namespace ns_Table
             if (this.m_table.get(nID))
             {
                 FieldInfo[] fields = this.Fields.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance);
-                DataRow obj2 = this.m_table.tableResponse.Rows[0];
-                foreach (FieldInfo info in fields)
+                DataRow row = this.m_table.tableResponse.Rows[0];
+                foreach (FieldInfo field in fields)
                 {
-                    if (this.m_table.tableResponse.Columns.Contains(info.Name))
+                    if (this.m_table.tableResponse.Columns.Contains(field.Name))
                     {
-                        DataColumn column = this.m_table.tableResponse.Columns[info.Name];
-                        info.SetValue(this.Fields, ((obj2[column] == null) || (obj2[column] is DBNull)) ? _FIELDS.default_value(info.FieldType) : obj2[column]);
+                        DataColumn column = this.m_table.tableResponse.Columns[field.Name];
+                        field.SetValue(this.Fields, ((row[column] == null) || (row[column] is DBNull)) ? _FIELDS.default_value(field.FieldType) : row[column]);
                     }
                 }
                 return true;

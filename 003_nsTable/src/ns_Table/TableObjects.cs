@@ -19,16 +19,16 @@ namespace ns_Table
             FieldInfo[] fields = typeof(F).GetFields(BindingFlags.Public | BindingFlags.Instance);
             foreach (DataRow row in table.Rows)
             {
-                F objectPointer = Activator.CreateInstance<F>();
-                foreach (FieldInfo info in fields)
+                F rowFields = Activator.CreateInstance<F>();
+                foreach (FieldInfo field in fields)
                 {
-                    if (table.Columns.Contains(info.Name))
+                    if (table.Columns.Contains(field.Name))
                     {
-                        DataColumn column = table.Columns[info.Name];
-                        info.SetValue(objectPointer, ((row[column] == null) || (row[column] is DBNull)) ? _FIELDS.default_value(info.FieldType) : row[column]);
+                        DataColumn column = table.Columns[field.Name];
+                        field.SetValue(rowFields, ((row[column] == null) || (row[column] is DBNull)) ? _FIELDS.default_value(field.FieldType) : row[column]);
                     }
                 }
-                this.m_Objects[Convert.ToInt32(row["ID"])] = objectPointer;
+                this.m_Objects[Convert.ToInt32(row["ID"])] = rowFields;
             }
         }
 

@@ -19,7 +19,7 @@ namespace ns_Table
 
         public override bool is_validation_error()
         {
-            return (this.m_nError == 1);
+            return (this.m_nError == (int)ERROR.VALIDATION);
         }
 
         public override string validation_field()
@@ -41,13 +41,13 @@ namespace ns_Table
         {
             switch (this.m_nError)
             {
-                case 1:
+                case (int)ERROR.VALIDATION:
                     return this.Fields.error_text();
 
-                case 2:
+                case (int)ERROR.UPDATE:
                     return "Eroare UPDATE";
 
-                case 3:
+                case (int)ERROR.FIELD_UNIQUE:
                     return "Eroare Valoare UNICA";
             }
             return ("eroare " + this.m_nError);
@@ -67,11 +67,11 @@ namespace ns_Table
 
         public override bool add(out int nID)
         {
-            this.m_nError = 0;
+            this.m_nError = (int)ERROR.OK;
             nID = 0;
             if (!this.Fields.validate<F>(this.m_bForceValidation))
             {
-                this.m_nError = 1;
+                this.m_nError = (int)ERROR.VALIDATION;
                 return false;
             }
             this.m_table.parameters_clear();
@@ -85,17 +85,17 @@ namespace ns_Table
                     nID = nNewID;
                     return true;
                 }
-                this.m_nError = 3;
+                this.m_nError = (int)ERROR.FIELD_UNIQUE;
             }
             return false;
         }
 
         public override bool modify(int nID)
         {
-            this.m_nError = 0;
+            this.m_nError = (int)ERROR.OK;
             if (!this.Fields.validate<F>(this.m_bForceValidation))
             {
-                this.m_nError = 1;
+                this.m_nError = (int)ERROR.VALIDATION;
                 return false;
             }
             this.m_table.parameters_clear();
@@ -108,14 +108,14 @@ namespace ns_Table
                 {
                     return true;
                 }
-                this.m_nError = (nRecords < 0) ? 3 : 2;
+                this.m_nError = (nRecords < 0) ? (int)ERROR.FIELD_UNIQUE : (int)ERROR.UPDATE;
             }
             return false;
         }
 
         public override bool remove(int nID)
         {
-            this.m_nError = 0;
+            this.m_nError = (int)ERROR.OK;
             return (this.can_remove(nID) && (this.m_table.delete(nID) > 0));
         }
 

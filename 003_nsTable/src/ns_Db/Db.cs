@@ -63,11 +63,11 @@ namespace ns_Db
 			
 			string strDatabase = m_strConnection.Substring( nPosDataSource, nPosExtradata - nPosDataSource );
 			string strBackup   = Path.ChangeExtension( strDatabase, "bak" );
-			string strSQL	   = m_strConnection.Replace( strDatabase, strBackup );
+			string strBackupConnection = m_strConnection.Replace( strDatabase, strBackup );
 			
 			File.Delete( strBackup );
 			
-			object[] compactArguments = new object[] { m_strConnection + " Jet OLEDB:Engine Type=5", strSQL + " Jet OLEDB:Engine Type=5" };
+			object[] compactArguments = new object[] { m_strConnection + " Jet OLEDB:Engine Type=5", strBackupConnection + " Jet OLEDB:Engine Type=5" };
 			jro.GetType().InvokeMember( "CompactDatabase", BindingFlags.InvokeMethod, null, jro, compactArguments );
 			
 			File.Delete( strDatabase );

@@ -113,8 +113,8 @@ namespace ns_Db
         //------
         public override bool get( int nID )
         {
-            DbReader table = new DbReader( database, datasetResponse );
-            return table.read_record( tablename, nID ) > 0;
+            DbReader reader = new DbReader( database, datasetResponse );
+            return reader.read_record( tablename, nID ) > 0;
         }
         
         //------
@@ -122,9 +122,9 @@ namespace ns_Db
         //------
         public override int find()
         {
-            DbReader table = new DbReader( database, datasetResponse );
-            parameters( table );
-            return table.read_record( tablename );
+            DbReader reader = new DbReader( database, datasetResponse );
+            parameters( reader );
+            return reader.read_record( tablename );
         }
         
         //-------
@@ -132,9 +132,9 @@ namespace ns_Db
         //------
         public override bool exist( bool bAND = true )
         {
-            TableLookup table = new TableLookup( database, tablename );
-            parameters( table );
-            return table.exist_record( bAND ? TableLookup.WHERE_OPERATOR.AND : TableLookup.WHERE_OPERATOR.OR );
+            TableLookup lookup = new TableLookup( database, tablename );
+            parameters( lookup );
+            return lookup.exist_record( bAND ? TableLookup.WHERE_OPERATOR.AND : TableLookup.WHERE_OPERATOR.OR );
         }
         
         //-------
@@ -142,8 +142,8 @@ namespace ns_Db
         //-------
         public override int select( string strFieldOrder = null )
         {
-            DbReader table = new DbReader( database, datasetResponse );
-            return table.read_table( tablename, fieldunique != null ? fieldunique : strFieldOrder );
+            DbReader reader = new DbReader( database, datasetResponse );
+            return reader.read_table( tablename, fieldunique != null ? fieldunique : strFieldOrder );
         }
         
         //--------
@@ -181,8 +181,8 @@ namespace ns_Db
         //------
         public override int schema()
         {
-            DbSchema table = new DbSchema( database );
-            if ( table.table_exist( tablename ) )
+            DbSchema dbSchema = new DbSchema( database );
+            if ( dbSchema.table_exist( tablename ) )
             {
                 TableSchema schema = new TableSchema( database, tablename );
                 datasetResponse.Tables.Add( schema.tableSchema );

@@ -51,8 +51,8 @@ namespace ns_Controls {
             PropertyDescriptor pd = gridItem.PropertyDescriptor;
 
             if (pd != null && pd.PropertyType == typeof(bool)) {
-                Control wob = sender as Control;
-                foreach (Control c in wob.Controls) {
+                Control gridView = sender as Control;
+                foreach (Control c in gridView.Controls) {
                     if (c.GetType().ToString().Contains("PropertyGridView+GridViewEdit")) {
                         // Toggles when the click lies less than BoolEditor.WIDTH + 8 pixels left
                         // of the edit box: with the box at 120 and WIDTH 22, clicks past 90 count.

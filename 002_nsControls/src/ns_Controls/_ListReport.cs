@@ -369,7 +369,7 @@ namespace ns_Controls
             }
         }
 
-        private void _ColumnClick(object o, ColumnClickEventArgs e)
+        private void _ColumnClick(object sender, ColumnClickEventArgs e)
         {
             /// ±×·ìÇÊµå ¾Æ´Ò°æ¿ì ¸®ÅÏ
             string strColumnName = Columns[e.Column].Name;
@@ -393,8 +393,8 @@ namespace ns_Controls
                         if (!list.Contains(strGroupText))
                             list.Add(strGroupText, strGroupText);
                     }
-                    foreach (object o1 in list.Keys)
-                        group_add((string)o1);
+                    foreach (object objGroup in list.Keys)
+                        group_add((string)objGroup);
 
                     foreach (ListViewItem item in Items)
                     {

@@ -232,7 +232,7 @@ namespace ns_Controls
             {
                 ColumnHeader ch = new ColumnHeader();
                 ch.Name = ch.Text = (string)m_columns[nColumn];
-                ch.Tag = m_header != null ? (int)m_header.width(ch.Text) : 0;
+                ch.Tag = m_header != null ? m_header.width(ch.Text) : 0;
                 Columns.Insert(nColumn, ch);
             }
         }
@@ -241,7 +241,7 @@ namespace ns_Controls
         {
             ColumnHeader ch = new ColumnHeader();
             ch.Name = ch.Text = strColumn;
-            ch.Tag = m_header != null ? (int)m_header.width(ch.Text) : 0;
+            ch.Tag = m_header != null ? m_header.width(ch.Text) : 0;
             ch.TextAlign = align;
             Columns.Add(ch);
         }

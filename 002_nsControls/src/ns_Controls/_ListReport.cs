@@ -296,7 +296,7 @@ namespace ns_Controls
         {
             if (SelectedIndices.Count > 0)
             {
-                Items[SelectedIndices[0]].EnsureVisible();;
+                Items[SelectedIndices[0]].EnsureVisible();
                 return true;
             }
             else return false;

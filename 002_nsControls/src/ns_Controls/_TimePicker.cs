@@ -35,7 +35,7 @@ namespace ns_Controls {
             base.OnCreateControl();
 
             Text = "00:00";
-            Value = m_time >= 0 ? DateTime.Today.AddMinutes((double)m_time) : DateTime.Today.AddSeconds(1);
+            Value = m_time >= 0 ? DateTime.Today.AddMinutes(m_time) : DateTime.Today.AddSeconds(1);
             Checked = m_time >= 0;
             custom_format();
 
@@ -75,7 +75,7 @@ namespace ns_Controls {
                     Checked = false;
                 } else {
                     // 570 becomes today plus 570 minutes, which is 09:30.
-                    Value = DateTime.Today.AddMinutes((double)value);
+                    Value = DateTime.Today.AddMinutes(value);
                     Checked = true;
                 }
 

@@ -87,13 +87,13 @@ namespace ns_Log
         private static string _log(Exception ex)
         {
             debug_output(ex);
-            DateTime ta = DateTime.Now;
+            DateTime dtNow = DateTime.Now;
             if (!Directory.Exists(m_strDirectory))
             {
                 Directory.CreateDirectory(m_strDirectory);
             }
 
-            string strLogFile = m_strDirectory + string.Format("{0}.html", ta.ToString("yyyy_MM_dd"));
+            string strLogFile = m_strDirectory + string.Format("{0}.html", dtNow.ToString("yyyy_MM_dd"));
             string strFileContent;
 
             using (FileStream fileStream = new FileStream(strLogFile, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite))
@@ -127,7 +127,7 @@ namespace ns_Log
                 switch (i)
                 {
                     case 0:
-                        strCurrentItem = ta.ToString("yyyy/MM/dd HH:mm:ss");
+                        strCurrentItem = dtNow.ToString("yyyy/MM/dd HH:mm:ss");
                         break;
 
                     case 1:

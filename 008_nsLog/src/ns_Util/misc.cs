@@ -143,9 +143,9 @@ public static class FILE
     public static void write_text(string strFile, string strText)
     {
         using (FileStream fileStream = new FileStream(strFile, FileMode.Create, FileAccess.Write))
-        using (StreamWriter reader = new StreamWriter(fileStream))
+        using (StreamWriter writer = new StreamWriter(fileStream))
         {
-            reader.Write(strText);
+            writer.Write(strText);
         }
     }
 

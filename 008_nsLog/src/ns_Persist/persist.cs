@@ -79,10 +79,10 @@ namespace ns_Persist
 
         private static T deserialize()
         {
-            using (StreamReader sw = new StreamReader(m_strFile + ".xml"))
+            using (StreamReader sr = new StreamReader(m_strFile + ".xml"))
             {
                 XmlSerializer xmlSerializer = new XmlSerializer(typeof(T));
-                return (T)xmlSerializer.Deserialize(sw);
+                return (T)xmlSerializer.Deserialize(sr);
             }
         }
 
@@ -162,10 +162,10 @@ namespace ns_Persist
         {
             try
             {
-                using (StreamReader sw = new StreamReader(strFileName + ".xml"))
+                using (StreamReader sr = new StreamReader(strFileName + ".xml"))
                 {
                     XmlSerializer xmlSerializer = new XmlSerializer(typeof(T));
-                    return (T)xmlSerializer.Deserialize(sw);
+                    return (T)xmlSerializer.Deserialize(sr);
                 }
             }
             catch (Exception)

@@ -150,8 +150,8 @@ namespace ns_Persist
 
         public override Type BindToType(string assemblyName, string typeName)
         {
-            Assembly ass = Assembly.LoadFrom(m_strAssembly);
-            Type type = ass.GetType(typeName);
+            Assembly assembly = Assembly.LoadFrom(m_strAssembly);
+            Type type = assembly.GetType(typeName);
             return type;
         }
     }

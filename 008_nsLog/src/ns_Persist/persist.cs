@@ -151,8 +151,7 @@ namespace ns_Persist
         public override Type BindToType(string assemblyName, string typeName)
         {
             Assembly assembly = Assembly.LoadFrom(m_strAssembly);
-            Type type = assembly.GetType(typeName);
-            return type;
+            return assembly.GetType(typeName);
         }
     }
 

@@ -184,10 +184,10 @@ namespace ns_Serial
 				for (int i = 1; i < nReply - 2 - 1; i++)
 					cCK ^= m_Port.m_acReply[i];
 
-				string str = Encoding.UTF8.GetString(m_Port.m_acReply, nReply - 2, 2);
+				string strCK = Encoding.UTF8.GetString(m_Port.m_acReply, nReply - 2, 2);
 
 				int nCK;
-				if (Int32.TryParse(str, NumberStyles.AllowHexSpecifier, null, out nCK) && cCK == (byte)nCK)
+				if (Int32.TryParse(strCK, NumberStyles.AllowHexSpecifier, null, out nCK) && cCK == (byte)nCK)
 				{
 					#endregion
 

@@ -516,8 +516,8 @@ namespace ns_Serial
 
 		protected override bool answer(string strAnswer)
 		{
-			string[] str = strAnswer.Split(',');
-			if(str.Length == 15)
+			string[] astrAnswer = strAnswer.Split(',');
+			if(astrAnswer.Length == 15)
 			{
 				#region parse
 
@@ -527,13 +527,13 @@ namespace ns_Serial
 				{
 					for (int i = 0; i < 2; i++)
 					{
-						answer.m_anTemp[i]	= int.Parse(str[1 + i * 3]);
-						answer.m_anRH[i]	= int.Parse(str[1 + i * 3 + 1]);
-						answer.m_anUGL[i]	= int.Parse(str[1 + i * 3 + 2]);
+						answer.m_anTemp[i]	= int.Parse(astrAnswer[1 + i * 3]);
+						answer.m_anRH[i]	= int.Parse(astrAnswer[1 + i * 3 + 1]);
+						answer.m_anUGL[i]	= int.Parse(astrAnswer[1 + i * 3 + 2]);
 					}
 
 					for (int i = 0; i < 8; i++)
-						answer.m_anUL[i] = int.Parse(str[7 + i]);
+						answer.m_anUL[i] = int.Parse(astrAnswer[7 + i]);
 				}
 				catch(Exception)
 				{
@@ -678,8 +678,8 @@ namespace ns_Serial
 
 		protected override bool answer(string strAnswer)
 		{
-			string[] str = strAnswer.Split(',');
-			if (str.Length == 8)
+			string[] astrAnswer = strAnswer.Split(',');
+			if (astrAnswer.Length == 8)
 			{
 				#region parse
 
@@ -688,7 +688,7 @@ namespace ns_Serial
 				try
 				{
 					for (int i = 0; i < 8; i++)
-						answer.m_anTemp[i] = int.Parse(str[i]);
+						answer.m_anTemp[i] = int.Parse(astrAnswer[i]);
    				}
 				catch (Exception)
 				{

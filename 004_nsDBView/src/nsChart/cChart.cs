@@ -132,8 +132,8 @@ namespace nsChart
             {
                 double dXmin, dXmax, dYmin, dYmax,
                     dXStart, dYStart,
-                    dXMoney, dYMoney,
-                    dXZoomMin, dYZoomMin, dXZoomMax, dYZoomMax,
+                    dXZoomMin, dYZoomMin,
+                    dXZoomMax, dYZoomMax,
                     dSupportXmin, dSupportXmax, dSupportYmin, dSupportYmax;
                 int iX, iY, iValueX, iValueY;
 
@@ -174,29 +174,29 @@ namespace nsChart
                     dYStart /= iValueY;
                     dYStart += dYmin;
 
-                    dXMoney = dXmax;
-                    dXMoney -= dXmin;
-                    dXMoney /= dXZoomFactor;
-                    dXMoney /= 2;
-                    dXMoney *= -1;
-                    dXMoney += dXStart;
+                    dXZoomMin = dXmax;
+                    dXZoomMin -= dXmin;
+                    dXZoomMin /= dXZoomFactor;
+                    dXZoomMin /= 2;
+                    dXZoomMin *= -1;
+                    dXZoomMin += dXStart;
 
                     dXZoomMax = dXmax;
                     dXZoomMax -= dXmin;
                     dXZoomMax /= dXZoomFactor;
-                    dXZoomMax += dXMoney;
+                    dXZoomMax += dXZoomMin;
 
-                    dYMoney = dYmax;
-                    dYMoney -= dYmin;
-                    dYMoney /= dYZoomFactor;
-                    dYMoney /= 2;
-                    dYMoney *= -1;
-                    dYMoney += dYStart;
+                    dYZoomMin = dYmax;
+                    dYZoomMin -= dYmin;
+                    dYZoomMin /= dYZoomFactor;
+                    dYZoomMin /= 2;
+                    dYZoomMin *= -1;
+                    dYZoomMin += dYStart;
 
                     dYZoomMax = dYmax;
                     dYZoomMax -= dYmin;
                     dYZoomMax /= dYZoomFactor;
-                    dYZoomMax += dYMoney;
+                    dYZoomMax += dYZoomMin;
 
                     dSupportXmin = dXmin;
                     dSupportXmax = dXmax;
@@ -204,11 +204,11 @@ namespace nsChart
                     dSupportYmin = dYmin;
                     dSupportYmax = dYmax;
 
-                    if (dXMoney < dSupportXmin)
+                    if (dXZoomMin < dSupportXmin)
                     {
                         double dTmp;
-                        dTmp = dSupportXmin - dXMoney;
-                        dXMoney = dSupportXmin;
+                        dTmp = dSupportXmin - dXZoomMin;
+                        dXZoomMin = dSupportXmin;
                         dXZoomMax += dTmp;
                         if (dXZoomMax > dSupportXmax)
                         {
@@ -220,18 +220,18 @@ namespace nsChart
                         double dTmp;
                         dTmp = dXZoomMax - dSupportXmax;
                         dXZoomMax = dSupportXmax;
-                        dXMoney -= dTmp;
-                        if (dXMoney < dSupportXmin)
+                        dXZoomMin -= dTmp;
+                        if (dXZoomMin < dSupportXmin)
                         {
-                            dXMoney = dSupportXmin;
+                            dXZoomMin = dSupportXmin;
                         }
                     }
 
-                    if (dYMoney < dSupportYmin)
+                    if (dYZoomMin < dSupportYmin)
                     {
                         double dTmp;
-                        dTmp = dSupportYmin - dYMoney;
-                        dYMoney = dSupportYmin;
+                        dTmp = dSupportYmin - dYZoomMin;
+                        dYZoomMin = dSupportYmin;
                         dYZoomMax += dTmp;
                         if (dYZoomMax > dSupportYmax)
                         {
@@ -243,21 +243,21 @@ namespace nsChart
                         double dTmp;
                         dTmp = dYZoomMax - dSupportYmax;
                         dYZoomMax = dSupportYmax;
-                        dYMoney -= dTmp;
-                        if (dYMoney < dSupportYmin)
+                        dYZoomMin -= dTmp;
+                        if (dYZoomMin < dSupportYmin)
                         {
-                            dYMoney = dSupportYmin;
+                            dYZoomMin = dSupportYmin;
                         }
                     }
 
-                    dXMoney = Math.Floor(dXMoney);
+                    dXZoomMin = Math.Floor(dXZoomMin);
                     dXZoomMax = Math.Ceiling(dXZoomMax);
 
-                    dYMoney = Math.Floor(dYMoney);
+                    dYZoomMin = Math.Floor(dYZoomMin);
                     dYZoomMax = Math.Ceiling(dYZoomMax);
 
-                    chartRemote.ChartAreas[0].AxisX.ScaleView.Zoom((int)dXMoney, (int)dXZoomMax);
-                    chartRemote.ChartAreas[0].AxisY.ScaleView.Zoom((int)dYMoney, (int)dYZoomMax);
+                    chartRemote.ChartAreas[0].AxisX.ScaleView.Zoom((int)dXZoomMin, (int)dXZoomMax);
+                    chartRemote.ChartAreas[0].AxisY.ScaleView.Zoom((int)dYZoomMin, (int)dYZoomMax);
                 }
             }
             catch
@@ -271,8 +271,8 @@ namespace nsChart
             {
                 double dXmin, dXmax, dYmin, dYmax,
                     dXStart, dYStart,
-                    dXMoney, dYMoney,
-                    dXZoomMin, dYZoomMin, dXZoomMax, dYZoomMax,
+                    dXZoomMin, dYZoomMin,
+                    dXZoomMax, dYZoomMax,
                     dSupportXmin, dSupportXmax, dSupportYmin, dSupportYmax;
                 int iX, iY, iValueX, iValueY;
 
@@ -313,19 +313,19 @@ namespace nsChart
                     dYStart /= iValueY;
                     dYStart += dYmin;
 
-                    dXMoney = dXStart - dXmin;
-                    dXMoney *= dXZoomFactor;
-                    dXMoney *= -1;
-                    dXMoney += dXStart;
+                    dXZoomMin = dXStart - dXmin;
+                    dXZoomMin *= dXZoomFactor;
+                    dXZoomMin *= -1;
+                    dXZoomMin += dXStart;
 
                     dXZoomMax = dXmax - dXStart;
                     dXZoomMax *= dXZoomFactor;
                     dXZoomMax += dXStart;
 
-                    dYMoney = dYStart - dYmin;
-                    dYMoney *= dYZoomFactor;
-                    dYMoney *= -1;
-                    dYMoney += dYStart;
+                    dYZoomMin = dYStart - dYmin;
+                    dYZoomMin *= dYZoomFactor;
+                    dYZoomMin *= -1;
+                    dYZoomMin += dYStart;
 
                     dYZoomMax = dYmax - dYStart;
                     dYZoomMax *= dYZoomFactor;
@@ -337,11 +337,11 @@ namespace nsChart
                     dSupportYmin = chartRemote.ChartAreas[0].AxisY.Minimum;
                     dSupportYmax = chartRemote.ChartAreas[0].AxisY.Maximum;
 
-                    if (dXMoney < dSupportXmin)
+                    if (dXZoomMin < dSupportXmin)
                     {
                         double dTmp;
-                        dTmp = dSupportXmin - dXMoney;
-                        dXMoney = dSupportXmin;
+                        dTmp = dSupportXmin - dXZoomMin;
+                        dXZoomMin = dSupportXmin;
                         dXZoomMax += dTmp;
                         if (dXZoomMax > dSupportXmax)
                         {
@@ -353,18 +353,18 @@ namespace nsChart
                         double dTmp;
                         dTmp = dXZoomMax - dSupportXmax;
                         dXZoomMax = dSupportXmax;
-                        dXMoney -= dTmp;
-                        if (dXMoney < dSupportXmin)
+                        dXZoomMin -= dTmp;
+                        if (dXZoomMin < dSupportXmin)
                         {
-                            dXMoney = dSupportXmin;
+                            dXZoomMin = dSupportXmin;
                         }
                     }
 
-                    if (dYMoney < dSupportYmin)
+                    if (dYZoomMin < dSupportYmin)
                     {
                         double dTmp;
-                        dTmp = dSupportYmin - dYMoney;
-                        dYMoney = dSupportYmin;
+                        dTmp = dSupportYmin - dYZoomMin;
+                        dYZoomMin = dSupportYmin;
                         dYZoomMax += dTmp;
                         if (dYZoomMax > dSupportYmax)
                         {
@@ -376,21 +376,21 @@ namespace nsChart
                         double dTmp;
                         dTmp = dYZoomMax - dSupportYmax;
                         dYZoomMax = dSupportYmax;
-                        dYMoney -= dTmp;
-                        if (dYMoney < dSupportYmin)
+                        dYZoomMin -= dTmp;
+                        if (dYZoomMin < dSupportYmin)
                         {
-                            dYMoney = dSupportYmin;
+                            dYZoomMin = dSupportYmin;
                         }
                     }
 
-                    dXMoney = Math.Floor(dXMoney);
+                    dXZoomMin = Math.Floor(dXZoomMin);
                     dXZoomMax = Math.Ceiling(dXZoomMax);
 
-                    dYMoney = Math.Floor(dYMoney);
+                    dYZoomMin = Math.Floor(dYZoomMin);
                     dYZoomMax = Math.Ceiling(dYZoomMax);
 
-                    chartRemote.ChartAreas[0].AxisX.ScaleView.Zoom((int)dXMoney, (int)dXZoomMax);
-                    chartRemote.ChartAreas[0].AxisY.ScaleView.Zoom((int)dYMoney, (int)dYZoomMax);
+                    chartRemote.ChartAreas[0].AxisX.ScaleView.Zoom((int)dXZoomMin, (int)dXZoomMax);
+                    chartRemote.ChartAreas[0].AxisY.ScaleView.Zoom((int)dYZoomMin, (int)dYZoomMax);
                 }
             }
             catch

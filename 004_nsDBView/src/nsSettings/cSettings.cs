@@ -121,12 +121,12 @@ namespace nsSettings
             // Read all settings
             try
             {
-                string ss = iniFile.vReadValue("DB", "sDBFolderName");
+                string sFolderName = iniFile.vReadValue("DB", "sDBFolderName");
                 // A folder entry of zero or one character is ignored and the default folder is
                 // kept.
-                if (ss.Length > 1)
+                if (sFolderName.Length > 1)
                 {
-                    xSettings.sDBFolderName = ss;
+                    xSettings.sDBFolderName = sFolderName;
                 }
                 xSettings.sDBName = iniFile.vReadValue("DB", "sDBName");
                 xSettings.sDBTableName = iniFile.vReadValue("DB", "sDBTableName");
@@ -228,9 +228,9 @@ namespace nsSettings
                     // on to the next series.
                     try
                     {
-                        string sss = iniFile.vReadValue("DISPLAY_CONFIG" + iIndex.ToString(), "cSeriesColor" + nIndex.ToString());
-                        int ccc = Convert.ToInt32( sss);
-                        xAxis.cSeriesColor[nIndex] = System.Drawing.Color.FromArgb(ccc);
+                        string sColor = iniFile.vReadValue("DISPLAY_CONFIG" + iIndex.ToString(), "cSeriesColor" + nIndex.ToString());
+                        int iColor = Convert.ToInt32( sColor);
+                        xAxis.cSeriesColor[nIndex] = System.Drawing.Color.FromArgb(iColor);
                     }
                     catch
                     {

@@ -74,11 +74,11 @@ namespace nsWetBulb
             }
             // If no step matches, the loop ends with dTwb one step above dTdry before these limits
             // are applied.
-            if (dTwb > 100) {
-                dTwb = 100.0;
+            if (dTwb > xPARAMETER_LIMIT.TEMPERATURE_MAX) {
+                dTwb = xPARAMETER_LIMIT.TEMPERATURE_MAX;
             }
-            if (dTwb<-20) {
-                dTwb = -20.0;
+            if (dTwb<xPARAMETER_LIMIT.TEMPERATURE_MIN) {
+                dTwb = xPARAMETER_LIMIT.TEMPERATURE_MIN;
             }
 
             return dTwb;

@@ -611,9 +611,9 @@ namespace nsAccessODBC
             try
             {
                 //string to build query
-                string QueryBuilder = "SELECT Save_Date, S1, S2, S3, S4, S5, S6, S7, S8 FROM Board WHERE Board_ID = 1 AND Board_COM = 1";
+                string sQuery = "SELECT Save_Date, S1, S2, S3, S4, S5, S6, S7, S8 FROM Board WHERE Board_ID = 1 AND Board_COM = 1";
 
-                OdbcCommand myCommand = new OdbcCommand(QueryBuilder, odbcCurrentConnection);
+                OdbcCommand myCommand = new OdbcCommand(sQuery, odbcCurrentConnection);
 
                 //read database using odbc settings
                 OdbcDataAdapter myAdapter = new OdbcDataAdapter(myCommand);

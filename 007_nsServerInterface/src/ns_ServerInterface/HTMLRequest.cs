@@ -13,10 +13,10 @@ namespace ns_ServerInterface
 
         public string	uri_segment( int nSegment )
         {
-            string[]	strings = m_httpRequest.Url.Segments;
+            string[]	segments = m_httpRequest.Url.Segments;
 
-            if ( strings.Length >= nSegment + OFFSET )
-                return strings[ nSegment + OFFSET - 1 ].Replace( "/", "" );
+            if ( segments.Length >= nSegment + OFFSET )
+                return segments[ nSegment + OFFSET - 1 ].Replace( "/", "" );
             else
                 return "";
         }
@@ -25,10 +25,10 @@ namespace ns_ServerInterface
         {
             get
             {
-                string[]    strings = m_httpRequest.Url.Segments;
+                string[]    segments = m_httpRequest.Url.Segments;
 
-                if ( strings.Length > OFFSET )
-                    return strings.Length - OFFSET;
+                if ( segments.Length > OFFSET )
+                    return segments.Length - OFFSET;
                 else
                     return 0;
             }

@@ -117,14 +117,14 @@ namespace ns_IHtmlServer
                     {
                         string      strFilesDirectory = files_directory();
                         string      strFilespec = strFilesDirectory + "\\" + Uri.UnescapeDataString( strRelativeUrl );
-                        string[]    strings = strAccept.Split(',');
+                        string[]    acceptTypes = strAccept.Split(',');
                         
                         if ( !is_within_folder( strFilesDirectory, strFilespec ) )
                             return;
                         
-                        response.m_strContentType = strings[ 0 ];
+                        response.m_strContentType = acceptTypes[ 0 ];
                         
-                        if ( strings[ 0 ].IndexOf( "text" ) == 0 )
+                        if ( acceptTypes[ 0 ].IndexOf( "text" ) == 0 )
                         {
                             response.m_strHtml = FILE.read_text( strFilespec );
                         }

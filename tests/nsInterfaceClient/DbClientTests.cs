@@ -119,7 +119,7 @@ namespace Tests.nsInterfaceClient
             Assert.True( File.Exists( strFolder + "custom.mdb" ) );
         }
 
-        // N7: the server's error comes back as the client's exception; no server is HttpClientException
+        // the server's error comes back as the client's exception; no server is HttpClientException
         [Fact]
         public void A_server_error_and_a_missing_server_become_exceptions()
         {

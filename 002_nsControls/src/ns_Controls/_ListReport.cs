@@ -232,7 +232,7 @@ namespace ns_Controls
             {
                 ColumnHeader ch = new ColumnHeader();
                 ch.Name = ch.Text = (string)m_columns[nColumn];
-                ch.Tag = m_header != null ? (int)m_header.width(ch.Text) : 0;
+                ch.Tag = m_header != null ? m_header.width(ch.Text) : 0;
                 Columns.Insert(nColumn, ch);
             }
         }
@@ -241,7 +241,7 @@ namespace ns_Controls
         {
             ColumnHeader ch = new ColumnHeader();
             ch.Name = ch.Text = strColumn;
-            ch.Tag = m_header != null ? (int)m_header.width(ch.Text) : 0;
+            ch.Tag = m_header != null ? m_header.width(ch.Text) : 0;
             ch.TextAlign = align;
             Columns.Add(ch);
         }
@@ -296,7 +296,7 @@ namespace ns_Controls
         {
             if (SelectedIndices.Count > 0)
             {
-                Items[SelectedIndices[0]].EnsureVisible();;
+                Items[SelectedIndices[0]].EnsureVisible();
                 return true;
             }
             else return false;
@@ -369,7 +369,7 @@ namespace ns_Controls
             }
         }
 
-        private void _ColumnClick(object o, ColumnClickEventArgs e)
+        private void _ColumnClick(object sender, ColumnClickEventArgs e)
         {
             /// ±×·ìÇÊµå ¾Æ´Ò°æ¿ì ¸®ÅÏ
             string strColumnName = Columns[e.Column].Name;
@@ -393,8 +393,8 @@ namespace ns_Controls
                         if (!list.Contains(strGroupText))
                             list.Add(strGroupText, strGroupText);
                     }
-                    foreach (object o1 in list.Keys)
-                        group_add((string)o1);
+                    foreach (object objGroup in list.Keys)
+                        group_add((string)objGroup);
 
                     foreach (ListViewItem item in Items)
                     {

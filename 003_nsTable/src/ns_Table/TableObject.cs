@@ -19,7 +19,7 @@ namespace ns_Table
 
         public override bool is_validation_error()
         {
-            return (this.m_nError == 1);
+            return (this.m_nError == (int)ERROR.VALIDATION);
         }
 
         public override string validation_field()
@@ -41,13 +41,13 @@ namespace ns_Table
         {
             switch (this.m_nError)
             {
-                case 1:
+                case (int)ERROR.VALIDATION:
                     return this.Fields.error_text();
 
-                case 2:
+                case (int)ERROR.UPDATE:
                     return "Eroare UPDATE";
 
-                case 3:
+                case (int)ERROR.FIELD_UNIQUE:
                     return "Eroare Valoare UNICA";
             }
             return ("eroare " + this.m_nError);
@@ -67,11 +67,11 @@ namespace ns_Table
 
         public override bool add(out int nID)
         {
-            this.m_nError = 0;
+            this.m_nError = (int)ERROR.OK;
             nID = 0;
             if (!this.Fields.validate<F>(this.m_bForceValidation))
             {
-                this.m_nError = 1;
+                this.m_nError = (int)ERROR.VALIDATION;
                 return false;
             }
             this.m_table.parameters_clear();
@@ -79,23 +79,23 @@ namespace ns_Table
             {
                 this.m_table.parameters_clear();
                 this.m_table.parameters(this.Fields, false);
-                int num = this.m_table.insert();
-                if (num > 0)
+                int nNewID = this.m_table.insert();
+                if (nNewID > 0)
                 {
-                    nID = num;
+                    nID = nNewID;
                     return true;
                 }
-                this.m_nError = 3;
+                this.m_nError = (int)ERROR.FIELD_UNIQUE;
             }
             return false;
         }
 
         public override bool modify(int nID)
         {
-            this.m_nError = 0;
+            this.m_nError = (int)ERROR.OK;
             if (!this.Fields.validate<F>(this.m_bForceValidation))
             {
-                this.m_nError = 1;
+                this.m_nError = (int)ERROR.VALIDATION;
                 return false;
             }
             this.m_table.parameters_clear();
@@ -103,19 +103,19 @@ namespace ns_Table
             {
                 this.m_table.parameters_clear();
                 this.m_table.parameters(this.Fields, false);
-                int num = this.m_table.update(nID);
-                if (num > 0)
+                int nRecords = this.m_table.update(nID);
+                if (nRecords > 0)
                 {
                     return true;
                 }
-                this.m_nError = (num < 0) ? 3 : 2;
+                this.m_nError = (nRecords < 0) ? (int)ERROR.FIELD_UNIQUE : (int)ERROR.UPDATE;
             }
             return false;
         }
 
         public override bool remove(int nID)
         {
-            this.m_nError = 0;
+            this.m_nError = (int)ERROR.OK;
             return (this.can_remove(nID) && (this.m_table.delete(nID) > 0));
         }
 
@@ -124,13 +124,13 @@ namespace ns_Table
             if (this.m_table.get(nID))
             {
                 FieldInfo[] fields = this.Fields.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance);
-                DataRow obj2 = this.m_table.tableResponse.Rows[0];
-                foreach (FieldInfo info in fields)
+                DataRow row = this.m_table.tableResponse.Rows[0];
+                foreach (FieldInfo field in fields)
                 {
-                    if (this.m_table.tableResponse.Columns.Contains(info.Name))
+                    if (this.m_table.tableResponse.Columns.Contains(field.Name))
                     {
-                        DataColumn column = this.m_table.tableResponse.Columns[info.Name];
-                        info.SetValue(this.Fields, ((obj2[column] == null) || (obj2[column] is DBNull)) ? _FIELDS.default_value(info.FieldType) : obj2[column]);
+                        DataColumn column = this.m_table.tableResponse.Columns[field.Name];
+                        field.SetValue(this.Fields, ((row[column] == null) || (row[column] is DBNull)) ? _FIELDS.default_value(field.FieldType) : row[column]);
                     }
                 }
                 return true;

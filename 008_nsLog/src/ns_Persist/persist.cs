@@ -79,10 +79,10 @@ namespace ns_Persist
 
         private static T deserialize()
         {
-            using (StreamReader sw = new StreamReader(m_strFile + ".xml"))
+            using (StreamReader sr = new StreamReader(m_strFile + ".xml"))
             {
                 XmlSerializer xmlSerializer = new XmlSerializer(typeof(T));
-                return (T)xmlSerializer.Deserialize(sw);
+                return (T)xmlSerializer.Deserialize(sr);
             }
         }
 
@@ -150,9 +150,8 @@ namespace ns_Persist
 
         public override Type BindToType(string assemblyName, string typeName)
         {
-            Assembly ass = Assembly.LoadFrom(m_strAssembly);
-            Type type = ass.GetType(typeName);
-            return type;
+            Assembly assembly = Assembly.LoadFrom(m_strAssembly);
+            return assembly.GetType(typeName);
         }
     }
 
@@ -162,10 +161,10 @@ namespace ns_Persist
         {
             try
             {
-                using (StreamReader sw = new StreamReader(strFileName + ".xml"))
+                using (StreamReader sr = new StreamReader(strFileName + ".xml"))
                 {
                     XmlSerializer xmlSerializer = new XmlSerializer(typeof(T));
-                    return (T)xmlSerializer.Deserialize(sw);
+                    return (T)xmlSerializer.Deserialize(sr);
                 }
             }
             catch (Exception)
